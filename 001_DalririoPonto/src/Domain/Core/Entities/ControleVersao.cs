@@ -1,0 +1,30 @@
+using System;
+using System.Globalization;
+
+namespace Dalririo.Ponto.Domain.Core.Entities
+{
+    public class ControleVersao
+    {
+        public const string NomeTabela = "APO900";
+
+        public string Versao { get; set; }
+        public decimal DataVersao { get; set; }
+
+        /// <summary>
+        /// Treats everything after the first dot as fractional digits, e.g. "1.2.3" becomes 1.23,
+        /// so versions compare as decimals.
+        /// </summary>
+        public decimal VersaoFormatada
+        {
+            get
+            {
+                // Throws when Versao is null or has no dot, because Remove(-1) is invalid.
+                int indexOfPrimeiroPonto = this.Versao.IndexOf('.');
+
+                return decimal.Parse(this.Versao.Remove(indexOfPrimeiroPonto) + "." +
+                                     this.Versao.Substring(indexOfPrimeiroPonto + 1).Replace(".", ""),
+                                     CultureInfo.InvariantCulture);
+            }
+        }
+    }
+}

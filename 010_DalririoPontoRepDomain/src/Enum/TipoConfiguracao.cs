@@ -1,0 +1,13 @@
+using System;
+
+namespace Dalririo.Ponto.Rep.Domain.Enum
+{
+    /// <summary>
+    /// Values are the characters 'S' and 'N'.
+    /// </summary>
+    public enum TipoConfiguracao
+    {
+        Sim = 'S',
+        Nao ='N'
+    }
+}
