@@ -356,7 +356,7 @@ namespace Dalririo.Ponto.Rep.Service
                     // Topdata bio models close the connection before collecting punches. The
                     // finally block then closes it again, so FinalizarConexao can run twice on one
                     // connection.
-                    if (configuracao.Relogio.Fabricante.ToLower() == FabricanteRelogio.Topdata.ToString().ToLower() && configuracao.Relogio.Modelo.ToLower().Contains("bio"))
+                    if (configuracao.Relogio.Fabricante.ToLower() == FabricanteRelogio.TopData.ToString().ToLower() && configuracao.Relogio.Modelo.ToLower().Contains("bio"))
                     {
                         await EnviarFuncionario(conexao, configuracao);
                         await EnviarEmpresa(conexao, configuracao);
@@ -369,7 +369,7 @@ namespace Dalririo.Ponto.Rep.Service
                     // comparisons are case-sensitive, unlike IsTopDataInnerFace.
                     if (configuracao.Relogio.Modelo != ControlId.xpe.ToString())
                     {
-                        if (configuracao.Relogio.Modelo != Topdata.innerFace.ToString())
+                        if (configuracao.Relogio.Modelo != Topdata.InnerFace.ToString())
                         {
                             await EnviarEmpresa(conexao, configuracao);
                         }
@@ -537,9 +537,9 @@ namespace Dalririo.Ponto.Rep.Service
         /// </summary>
         private bool IsTopDataInnerFace(ConfiguracaoConexao configuracao)
         {
-            if (configuracao.Relogio.Fabricante.ToLower() == FabricanteRelogio.Topdata.ToString().ToLower())
+            if (configuracao.Relogio.Fabricante.ToLower() == FabricanteRelogio.TopData.ToString().ToLower())
             {
-                return configuracao.Relogio.Modelo.ToLower() == Topdata.innerFace.ToString().ToLower();
+                return configuracao.Relogio.Modelo.ToLower() == Topdata.InnerFace.ToString().ToLower();
             }
 
             return false;

@@ -33,4 +33,21 @@ namespace Dalririo.Licencas.Dto
             };
         }
     }
+
+    /// <summary>
+    /// Result carrying the view model the server returned in Data.
+    /// </summary>
+    public class Result<T> : Result
+    {
+        public T Data { get; set; }
+
+        public new static Result<T> Fail(string message)
+        {
+            return new Result<T>
+            {
+                IsValid = false,
+                Message = message,
+            };
+        }
+    }
 }

@@ -1,4 +1,3 @@
-using Dominio;
 using Newtonsoft.Json;
 using System;
 using System.Net.Http;

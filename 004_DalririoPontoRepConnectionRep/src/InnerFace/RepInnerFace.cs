@@ -9,7 +9,6 @@ using Dalririo.Ponto.Rep.Connection.Rep.InnerFace.Envio;
 using static Dalririo.Ponto.Rep.Connection.Rep.InnerFace.Envio.Face;
 using Dalririo.Ponto.Rep.Connection.Enum;
 using Dalririo.Ponto.Rep.Domain.Entities;
-using Dalririo.Ponto.Rep.Domain.Enums;
 using Dalririo.Ponto.Rep.Infra;
 using Newtonsoft.Json;
 using WebSocketSharp;

@@ -13,6 +13,7 @@ namespace Dalririo.Ponto.Rep.Repository.Enum
     public enum StatusColeta
     {
         Coletada = 'S',
-        NaoColetada = 'N'
+        NaoColetada = 'N',
+        Valida = NaoColetada
     }
 }

@@ -1,6 +1,5 @@
 using Dalririo.Ponto.Rep.Domain.Entities;
 using Dalririo.Ponto.Rep.Domain.Interface.IRepository;
-using Dalririo.Ponto.Rep.Repository.BaseRepository;
 using Dalririo.Ponto.Rep.Repository.Entities;
 using Dalririo.Ponto.Rep.Repository.Helpers;
 using System.Collections.Generic;

@@ -1,4 +1,3 @@
-using Dalririo.Ponto.Rep.BaseRepository.Repositories;
 using Dalririo.Ponto.Rep.Domain.Enum;
 using Dalririo.Ponto.Rep.Domain.Interface.IRepository;
 using Dalririo.Ponto.Rep.Infra;
@@ -200,10 +199,10 @@ namespace Dalririo.Ponto.Rep.Repository.Repositories
                        .Select(f => f.Tipo).WithAlias(() => funcionario.Tipo));
                 var fabricante = equipamento.Fabricante.ToLower();
 
-                // For the maker HenryHenri with a model name containing "bio", every row passes
+                // For the maker TopData with a model name containing "bio", every row passes
                 // (_dataEnviado >= 0), so all employees are resent. For every other device, only
                 // rows never sent (_dataEnviado == 0) are kept.
-                if (fabricante == FabricanteRelogio.HenryHenri.ToString().ToLower() && equipamento.Modelo.ToLower().Contains("bio"))
+                if (fabricante == FabricanteRelogio.TopData.ToString().ToLower() && equipamento.Modelo.ToLower().Contains("bio"))
                 {
                     listFuncionariosSub0 = listFuncionariosSub0
                         .Where(f => f._dataEnviado >= 0);

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
-using Dalririo.Ponto.Rep.BaseRepository.BaseRepository;
 using Dalririo.Ponto.Rep.Domain.Entities;
 using Dalririo.Ponto.Rep.Domain.Enum;
 using Dalririo.Ponto.Rep.Domain.Interface.IRepository;
@@ -138,6 +137,29 @@ namespace Dalririo.Ponto.Rep.Repository.Repositories
             return await Task.FromResult(true);
         }
 
+        /// <summary>
+        /// Runs the time-keeping system's integration program (APOINREP) over the saved punches,
+        /// one call at a time. Paths and the log flag come from the settings.
+        /// </summary>
+        public async Task<bool> IntegrarMarcacoes()
+        {
+            lock (objColeta)
+            {
+                try
+                {
+                    if (Environment.OSVersion.Platform == PlatformID.Win32NT)
+                        NativeMethods.SetDllDirectory(Config.Retornar("ApoinrepDiretorio"));
+                    NativeMethods.Cobol_apoinrep(Config.Retornar("ApoinrepCaminho"), Config.Retornar("ApoinrepLog"), Config.Retornar("ApoinrepArquivoLog"));
+                }
+                catch (Exception ex)
+                {
+                    LogEventos.GravarLog(ex, "Ocorreu um erro ao integrar as marcações");
+                    return false;
+                }
+            }
+            return await Task.FromResult(true);
+        }
+
         private class NativeMethods
         {
             [DllImport("kernel32", SetLastError = true)]
@@ -151,14 +173,14 @@ namespace Dalririo.Ponto.Rep.Repository.Repositories
         }
 
         /// <summary>
-        /// True only when the manufacturer is Henry and the model is INNER. Both are compared
+        /// True only when the manufacturer is TopData and the model is InnerFace. Both are compared
         /// case-insensitively, and both strings must be non-null.
         /// </summary>
         private bool IsTopDataInnerFace(ConfiguracaoConexao configuracao)
         {
 
-            return (configuracao.Relogio.Fabricante.ToLower() == FabricanteRelogio.Henry.ToString().ToLower())
-                ? configuracao.Relogio.Modelo.ToLower() == Topdata.INNER.ToString().ToLower() : false;
+            return (configuracao.Relogio.Fabricante.ToLower() == FabricanteRelogio.TopData.ToString().ToLower())
+                ? configuracao.Relogio.Modelo.ToLower() == Topdata.InnerFace.ToString().ToLower() : false;
         }
         /// <summary>
         /// Takes the next NSR for the clock, saves it as the stored value, and returns it together

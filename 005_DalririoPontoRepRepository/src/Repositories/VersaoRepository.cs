@@ -21,7 +21,7 @@ namespace Dalririo.Ponto.Rep.Repository.Repositories
             {
                 // The work is synchronous; Task.FromResult only wraps the result, and the read
                 // must finish before the session is disposed.
-                return await Task.FromResult(new Versao { ValidaVersao = true, VersaoAtual = (session.QueryOver<ControleVersao>().SingleOrDefault().VersaoFormatada) });
+                return await Task.FromResult(new Versao { ValidaVersao = true, VersaoAtual = (session.QueryOver<Entities.ControleVersao>().SingleOrDefault().VersaoFormatada) });
             }
         }
     }

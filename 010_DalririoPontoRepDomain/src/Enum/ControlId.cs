@@ -11,6 +11,9 @@ namespace Dalririo.Ponto.Rep.Domain.Enum
         IdX,
         iDFace,
         IdClass671,
-        IdClassFacial
+        IdClassFacial,
+        xpe,
+        Iclock260,
+        iDAccess
     }
 }

@@ -8,6 +8,7 @@ namespace Dalririo.Ponto.Rep.Domain.Enum
     public enum OrigemBatida
     {
         Relogio = 'R',
-        BiometriaFacial = 'B'
+        BiometriaFacial = 'B',
+        DigitadoRelogio = Relogio
     }
 }

@@ -8,6 +8,7 @@ namespace Dalririo.Ponto.Rep.Domain.Enum
     public enum StatusColetorRep
     {
         Conectado,
-        SemConexao
+        SemConexao,
+        Aguardando
     }
 }

@@ -10,6 +10,10 @@ namespace Dalririo.Ponto.Rep.Domain.Enum
         Enviado,
         Pendente,
         NaoEnviado,
-        Falha
+        Falha,
+        SUCESSO = Enviado,
+        ERRO = Falha,
+        Ativa = Enviado,
+        NaoEnviada = NaoEnviado
     }
 }

@@ -11,6 +11,12 @@ namespace Dalririo.Ponto.Rep.Domain.Enum
         MuitoBaixo,
         SemPapel,
         SemStatus,
-        NaoContemStatus
+        NaoContemStatus,
+        CODIGO_IMPRESSORA_OFF,
+        CODIGO_COVER_OFF,
+        CODIGO_PAPER_NEAR_END,
+        CODIGO_PAPER_OUT,
+        CODIGO_NONE,
+        CODIGO_STATUS_PAPER_ERROR
     }
 }

@@ -11,6 +11,10 @@ namespace Dalririo.Ponto.Rep.Domain.Enum
         InnerRepPlus = 1,
         InnerRepPlusV5 = 2,
         InnerPonto4 = 3,
-        InnerFace = 4
+        InnerFace = 4,
+        InnerRepBio = 5,
+        Henry = 6,
+        FingerPrint = 7,
+        iDFace = 8
     }
 }

@@ -1,4 +1,3 @@
-using Dalririo.Ponto.Rep.Connection.Rep.iDFace.src.Envio;
 using Newtonsoft.Json;
 using System.Collections.Generic;
 

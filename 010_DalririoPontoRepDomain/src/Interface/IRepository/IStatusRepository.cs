@@ -1,5 +1,4 @@
 using Dalririo.Ponto.Rep.Domain.Entities;
-using Dalririo.Ponto.Rep.Infra.Domain.Interface;
 using System.Threading.Tasks;
 
 namespace Dalririo.Ponto.Rep.Domain.Interface.IRepository
