@@ -2,6 +2,7 @@ using Dalririo.Ponto.Rep.Connection.Enum;
 using Dalririo.Ponto.Rep.Connection.Rep.iDFace.Envio;
 using Dalririo.Ponto.Rep.Domain.Entities;
 using Dalririo.Ponto.Rep.Infra;
+using Dalririo.Ponto.Rep.Infra.Extensions;
 using Newtonsoft.Json.Linq;
 using System;
 using System.Collections.Generic;

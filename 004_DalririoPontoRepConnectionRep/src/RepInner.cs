@@ -91,19 +91,80 @@ namespace Dalririo.Ponto.Rep.Connection.Rep
             if (String.IsNullOrWhiteSpace(configuracao.Conexao.Senha))
                 configuracao.Conexao.Senha = "**AUTENTICACAO**";
 
-            // Exactly one SDK field is created here. The others stay null, and methods for another
-            // model rely on that field.
+            // Exactly one SDK field is created here and Metodos is bound to its calls. The others
+            // stay null, and methods for another model rely on that field.
             switch (configuracao.Relogio.Modelo)
             {
                 case "InnerRepPlus":
                 case "InnerPonto4":
                     _plusSDK = new InnerRepPlusSDK();
+                    Metodos = new MetodosUnificados
+                    {
+                        Conectar = ConfigurarParametrosComunicacao,
+                        DefinirPortaComunicacao = _plusSDK.DefinirPortaComunicacao,
+                        SolicitarMarcacao = _plusSDK.SolicitarRegistrosNsr,
+                        ReceberMarcacao = _plusSDK.ReceberRegistro,
+                        LerMarcacao = _plusSDK.LerRegistro,
+                        FinalizarLeitura = _plusSDK.FinalizarLeituraRegistros,
+                        VersaoFirmware = _plusSDK.LerVersaoFirmware,
+                        EnviarHorarioVerao = InnerPlusEnviarHorarioVerao,
+                        EnviarRelogio = _plusSDK.EnviarRelogio,
+                        LerStatusPapel = InnerPlusPegarStatusPapel,
+                        SolicitarListaEmpregados = _plusSDK.SolicitarListaEmpregados,
+                        LerQuantidadeEmpregados = _plusSDK.LerQuantidadeEmpregados,
+                        RetornarFuncionario = InnerPlusLerFuncionario,
+                        EnviarEmpresa = InnerPlusEnviarEmpregador,
+                        EnviarFuncionarios = InnerPlusIntegrarFuncionario,
+                        RetornarVersaoFirmware = _plusSDK.LerVersaoFirmware,
+                        RetornarNumeroSerie = _plusSDK.LerNumeroSerie,
+                        RetornarNsrAtual = RetornarNsrAtual
+                    };
                     break;
                 case "InnerRepPlusV5":
                     _plusSDKv5 = new InnerRepPlus_V5();
+                    Metodos = new MetodosUnificados
+                    {
+                        Conectar = InnerPlusv5DefinirParametrosComunicacao,
+                        DefinirPortaComunicacao = _plusSDKv5.DefinirPortaComunicacao,
+                        SolicitarMarcacao = _plusSDKv5.SolicitarRegistrosNsr,
+                        ReceberMarcacao = _plusSDKv5.ReceberRegistro,
+                        LerMarcacao = _plusSDKv5.LerRegistro,
+                        FinalizarLeitura = _plusSDKv5.FinalizarLeituraRegistros,
+                        VersaoFirmware = _plusSDKv5.LerVersaoFirmware,
+                        EnviarHorarioVerao = InnerPlusv5EnviarHorarioVerao,
+                        EnviarRelogio = _plusSDKv5.EnviarRelogio,
+                        LerStatusPapel = InnerPlusv5PegarStatusPapel,
+                        SolicitarListaEmpregados = _plusSDKv5.SolicitarListaFuncionarios,
+                        LerQuantidadeEmpregados = _plusSDKv5.LerQuantidadeFuncionarios,
+                        RetornarFuncionario = InnerPlusv5LerFuncionario,
+                        EnviarEmpresa = InnerPlusv5EnviarEmpregador,
+                        EnviarFuncionarios = InnerPlusv5IntegrarFuncionario,
+                        RetornarVersaoFirmware = _plusSDKv5.LerVersaoFirmware,
+                        RetornarNumeroSerie = _plusSDKv5.LerNumeroSerie
+                    };
                     break;
                 default:
                     _sdk = new InnerRepSdk();
+                    Metodos = new MetodosUnificados
+                    {
+                        Conectar = InnerSdkConfigurarParametrosComunicacao,
+                        DefinirPortaComunicacao = _sdk.DefinePortaComunicacao,
+                        SolicitarMarcacao = _sdk.SolicitaRegistrosNsr,
+                        ReceberMarcacao = _sdk.RecebeRegistro,
+                        LerMarcacao = _sdk.LeRegistro,
+                        FinalizarLeitura = _sdk.FinalizaLeituraRegistros,
+                        VersaoFirmware = _sdk.LeVersaoFirmware,
+                        EnviarHorarioVerao = InnerSdkEnviarHorarioVerao,
+                        EnviarRelogio = _sdk.EnviaRelogio,
+                        LerStatusPapel = InnerSdkPegarStatusPapel,
+                        SolicitarListaEmpregados = _sdk.SolicitaListaEmpregados,
+                        LerQuantidadeEmpregados = _sdk.LeQuantidadeEmpregados,
+                        RetornarFuncionario = InnerSdkLerFuncionario,
+                        EnviarEmpresa = InnerSdkEnviarEmpregador,
+                        EnviarFuncionarios = InnerSdkIntegrarFuncionario,
+                        RetornarVersaoFirmware = _sdk.LeVersaoFirmware,
+                        RetornarNumeroSerie = _sdk.LeNumeroSerie
+                    };
                     break;
             }
         } 

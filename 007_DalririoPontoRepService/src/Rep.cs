@@ -123,10 +123,13 @@ namespace Dalririo.Ponto.Rep.Service
             }
         }
 
-        protected override async void OnStop()
+        /// <summary>
+        /// Waits for the stop routine, so the notice is out before the process ends.
+        /// </summary>
+        protected override void OnStop()
         {
             LogEventos.GravarLog("Parando serviço");
-            await PararRotinas();
+            PararRotinas().Wait();
         }
 
         private async Task PararRotinas()

@@ -1,4 +1,5 @@
 using System;
+using Dalririo.Ponto.Rep.Infra.Extensions;
 using System.Collections.Generic;
 using System.Linq.Expressions;
 using System.Reflection;

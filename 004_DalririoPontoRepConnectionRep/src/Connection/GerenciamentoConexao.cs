@@ -1,0 +1,24 @@
+using Dalririo.Ponto.Rep.Connection.Connection.Rep;
+using Dalririo.Ponto.Rep.Domain.Entities;
+using Dalririo.Ponto.Rep.Domain.Enum;
+using Dalririo.Ponto.Rep.Domain.Interface;
+
+namespace Dalririo.Ponto.Rep.Connection.Connection
+{
+    /// <summary>
+    /// Chooses the clock connection by maker and model; null for a maker with no connection.
+    /// </summary>
+    public static class GerenciamentoConexao
+    {
+        public static IConexaoRep RetornaConexao(ConfiguracaoConexao configuracao)
+        {
+            switch (configuracao.Relogio.FabricanteRelogio)
+            {
+                case FabricanteRelogio.TopData:
+                    return new ConexaoInner(configuracao);
+                default:
+                    return null;
+            }
+        }
+    }
+}

@@ -1,0 +1,31 @@
+using System.ComponentModel;
+
+namespace Dalririo.Ponto.Rep.Connection.Enum
+{
+    /// <summary>
+    /// Actions sent to the clock; the description is the device endpoint.
+    /// </summary>
+    public enum AcaoConexao
+    {
+        [Description("login")]
+        Login,
+        [Description("session_initialize")]
+        Inicializar,
+        [Description("session_is_valid")]
+        SessaoValida,
+        [Description("load_objects")]
+        RetornarObjetos,
+        [Description("create_objects")]
+        CadastrarObjetos,
+        [Description("modify_objects")]
+        AlterarObjetos,
+        [Description("destroy_objects")]
+        DeletarObjetos,
+        [Description("user_set_image_list")]
+        CadastrarFace,
+        [Description("modify_objects")]
+        ModificarObjetos,
+        [Description("get_afd")]
+        BuscarAFD
+    }
+}
