@@ -64,5 +64,35 @@ namespace Dalririo.Ponto.Rep.Tests
                 comando.Parameters.AddWithValue("@p" + i, valores[i]);
             return comando.ExecuteScalar();
         }
+    
+        /// <summary>
+        /// A clock row in APO001.
+        /// </summary>
+        public static void Relogio(int codigo, string fabricante, string modelo, string ip, char tipoRep = 'C', long nsr = 0, char gravarLog = 'N', string senha = "1234", int empresa = 1)
+            => Executar("INSERT INTO APO001 (REL_COD_REL, REL_FAB_REL, REL_MOD_REL, REL_NUM_IP, REL_NUM_FAB_REP, REL_LOC_INS, REL_NUM_NSR, REL_COD_EMP_REP, REL_SENHA_REL, REL_TPO_REP, REL_SIT_LEITOR2) VALUES (@p0, @p1, @p2, @p3, @p4, @p5, @p6, @p7, @p8, @p9, @p10)",
+                codigo, fabricante, modelo, ip, 1000 + codigo, "Portaria", nsr, empresa, senha, tipoRep.ToString(), gravarLog.ToString());
+
+        /// <summary>
+        /// Company 1 (CNPJ, responsible CPF) linked to the collectors given, version 17.02 in APO900.
+        /// </summary>
+        public static void Empresa(string coletores)
+        {
+            Executar("INSERT INTO APO900 (VER_DT_VERSAO, VER_NUM_VERSAO) VALUES (@p0, @p1)", 20240101, "17.02");
+            Executar("INSERT INTO EMP001 (CGE_COD_EMPR, CGE_TIPO_INSCR, CGE_NUM_INSCR) VALUES (1, 1, @p0)", 12345678000199L);
+            Executar("INSERT INTO EMP002 (CPE_COD_EMPR, CPE_CPF_REP) VALUES (1, @p0)", "123.456.789-09");
+            Executar("INSERT INTO APOREE (ARE_COD_EMP, ARE_COL_VINC, ARE_RAZ_SOC, ARE_NUM_INSCR, ARE_STATUS_ENV) VALUES (1, @p0, @p1, @p2, 0)", coletores, "EMPRESA EXEMPLO LTDA", 12345678000199L);
+        }
+
+        /// <summary>
+        /// An employee in FOL201 and, when coletores is given, its APOREP row for those collectors.
+        /// </summary>
+        public static void Funcionario(int matricula, string nome, long pis, long cpf, int admissao, int demissao = 0, string coletores = null, int dataEnviado = 0, char tipo = 'I', int empresa = 1)
+        {
+            Executar("INSERT INTO FOL201 (FUN_COD_EMP, FUN_COD_EST, FUN_COD_FUN, FUN_DT_ADM, FUN_DT_DEM, FUN_NUM_PIS, FUN_NUM_CPF) VALUES (@p0, 1, @p1, @p2, @p3, @p4, @p5)",
+                empresa, matricula, admissao, demissao, pis, cpf);
+            if (coletores != null)
+                Executar("INSERT INTO APOREP (ARF_COD_EMP, ARF_COD_EST, ARF_COD_FUN, ARF_NOME_FUN, ARF_PIS, ARF_COL_VINC, ARF_DT_ENV, ARF_TPO) VALUES (@p0, 1, @p1, @p2, @p3, @p4, @p5, @p6)",
+                    empresa, matricula, nome, pis, coletores, dataEnviado, tipo.ToString());
+        }
     }
 }
