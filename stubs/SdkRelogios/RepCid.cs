@@ -1,5 +1,6 @@
 // Stand-in for the ControlId REP SDK (Controlid.RepCid), which can't be had here: the members the
 // project calls, working on the simulated clock's data file (see RelogioSimulado).
+using System.Linq;
 using SdkRelogios;
 
 namespace Controlid
@@ -25,7 +26,62 @@ namespace Controlid
         public bool iDClass_GravarEmpregador(string inscricao, int tipo, string cei, string razaoSocial, string local, string cpf, out bool cadastroExiste)
             => Gravar(inscricao, tipo, cei, razaoSocial, local, out cadastroExiste);
 
+        public bool GravarDataHora(System.DateTime dataHora) => Alterar(r => r.DataHora = dataHora);
+
+        /// <summary>
+        /// Adds the user or replaces the one with the same PIS/CPF.
+        /// </summary>
+        public bool GravarUsuario(string pis, string nome, long matricula, string senha)
+            => Alterar(r => r.IncluirUsuarios(new[] { new UsuarioRelogio { Pis = pis, Nome = nome, Cartao = matricula.ToString(), Senha = senha } }));
+
+        public bool RemoverUsuario(string pis) => Alterar(r => r.ExcluirUsuarios(new[] { pis }));
+
+        public bool CarregarUsuarios(out Usuario[] usuarios)
+        {
+            var relogio = _ip == null ? null : RelogioSimulado.Abrir(_ip);
+            usuarios = relogio?.Usuarios.Select(u => new Usuario { Pis = u.Pis, Nome = u.Nome, Matricula = RelogioSimulado.Numero(u.Cartao) }).ToArray() ?? new Usuario[0];
+            return relogio != null;
+        }
+
+        /// <summary>
+        /// The AFD punch records from the NSR asked, one per line.
+        /// </summary>
+        public bool BuscarAFD(long nsr, out string afd)
+        {
+            var relogio = _ip == null ? null : RelogioSimulado.Abrir(_ip);
+            afd = relogio == null ? string.Empty : string.Join("\r\n", relogio.RegistrosDesde(nsr).Select(r => r.Afd()));
+            return relogio != null;
+        }
+
+        public bool LerStatusPapel(out int status)
+        {
+            var relogio = _ip == null ? null : RelogioSimulado.Abrir(_ip);
+            status = relogio?.StatusPapel ?? -1;
+            return relogio != null;
+        }
+
+        public string LerFirmware() => _ip == null ? string.Empty : RelogioSimulado.Abrir(_ip)?.Firmware ?? string.Empty;
+
+        public string LerNumeroSerie() => _ip == null ? string.Empty : RelogioSimulado.Abrir(_ip)?.NumeroSerie ?? string.Empty;
+
         public string LastLog() => _log;
+
+        public class Usuario
+        {
+            public string Pis { get; set; }
+            public string Nome { get; set; }
+            public long Matricula { get; set; }
+        }
+
+        private bool Alterar(System.Action<RelogioSimulado> alteracao)
+        {
+            var relogio = _ip == null ? null : RelogioSimulado.Abrir(_ip);
+            if (relogio == null)
+                return false;
+            alteracao(relogio);
+            relogio.Gravar();
+            return true;
+        }
 
         public void Desconectar() => _ip = null;
 
@@ -49,15 +105,15 @@ namespace Controlid
 
         private bool Gravar(string inscricao, int tipo, string cei, string razaoSocial, string local, out bool cadastroExiste)
         {
-            cadastroExiste = false;
-            var relogio = _ip == null ? null : RelogioSimulado.Abrir(_ip);
-            if (relogio == null)
-                return false;
-            cadastroExiste = relogio.Empregador?.Inscricao == inscricao;
-            relogio.Empregador = new EmpregadorRelogio { Inscricao = inscricao, Tipo = tipo, Cei = cei, RazaoSocial = razaoSocial };
-            relogio.Local = local;
-            relogio.Gravar();
-            return true;
+            var existe = false;
+            var gravado = Alterar(r =>
+            {
+                existe = r.Empregador?.Inscricao == inscricao;
+                r.Empregador = new EmpregadorRelogio { Inscricao = inscricao, Tipo = tipo, Cei = cei, RazaoSocial = razaoSocial };
+                r.Local = local;
+            });
+            cadastroExiste = existe;
+            return gravado;
         }
     }
 }

@@ -68,9 +68,9 @@ namespace Dalririo.Ponto.Rep.Tests
         /// <summary>
         /// A clock row in APO001.
         /// </summary>
-        public static void Relogio(int codigo, string fabricante, string modelo, string ip, char tipoRep = 'C', long nsr = 0, char gravarLog = 'N', string senha = "1234", int empresa = 1)
-            => Executar("INSERT INTO APO001 (REL_COD_REL, REL_FAB_REL, REL_MOD_REL, REL_NUM_IP, REL_NUM_FAB_REP, REL_LOC_INS, REL_NUM_NSR, REL_COD_EMP_REP, REL_SENHA_REL, REL_TPO_REP, REL_SIT_LEITOR2) VALUES (@p0, @p1, @p2, @p3, @p4, @p5, @p6, @p7, @p8, @p9, @p10)",
-                codigo, fabricante, modelo, ip, 1000 + codigo, "Portaria", nsr, empresa, senha, tipoRep.ToString(), gravarLog.ToString());
+        public static void Relogio(int codigo, string fabricante, string modelo, string ip, char tipoRep = 'C', long nsr = 0, char gravarLog = 'N', string senha = "1234", int empresa = 1, int porta = 0)
+            => Executar("INSERT INTO APO001 (REL_COD_REL, REL_FAB_REL, REL_MOD_REL, REL_NUM_IP, REL_NUM_FAB_REP, REL_LOC_INS, REL_NUM_NSR, REL_COD_EMP_REP, REL_USUARIO_REL, REL_SENHA_REL, REL_TPO_REP, REL_SIT_LEITOR2, REL_NUM_PORTA) VALUES (@p0, @p1, @p2, @p3, @p4, @p5, @p6, @p7, @p8, @p9, @p10, @p11, @p12)",
+                codigo, fabricante, modelo, ip, 1000 + codigo, "Portaria", nsr, empresa, "admin", senha, tipoRep.ToString(), gravarLog.ToString(), porta);
 
         /// <summary>
         /// Company 1 (CNPJ, responsible CPF) linked to the collectors given, version 17.02 in APO900.
@@ -91,8 +91,14 @@ namespace Dalririo.Ponto.Rep.Tests
             Executar("INSERT INTO FOL201 (FUN_COD_EMP, FUN_COD_EST, FUN_COD_FUN, FUN_DT_ADM, FUN_DT_DEM, FUN_NUM_PIS, FUN_NUM_CPF) VALUES (@p0, 1, @p1, @p2, @p3, @p4, @p5)",
                 empresa, matricula, admissao, demissao, pis, cpf);
             if (coletores != null)
-                Executar("INSERT INTO APOREP (ARF_COD_EMP, ARF_COD_EST, ARF_COD_FUN, ARF_NOME_FUN, ARF_PIS, ARF_COL_VINC, ARF_DT_ENV, ARF_TPO) VALUES (@p0, 1, @p1, @p2, @p3, @p4, @p5, @p6)",
-                    empresa, matricula, nome, pis, coletores, dataEnviado, tipo.ToString());
+                Vinculo(matricula, nome, pis, coletores, dataEnviado, tipo, empresa);
         }
+
+        /// <summary>
+        /// The employee's APOREP row for a collector.
+        /// </summary>
+        public static void Vinculo(int matricula, string nome, long pis, string coletores, int dataEnviado = 0, char tipo = 'I', int empresa = 1)
+            => Executar("INSERT INTO APOREP (ARF_COD_EMP, ARF_COD_EST, ARF_COD_FUN, ARF_NOME_FUN, ARF_PIS, ARF_COL_VINC, ARF_DT_ENV, ARF_TPO) VALUES (@p0, 1, @p1, @p2, @p3, @p4, @p5, @p6)",
+                empresa, matricula, nome, pis, coletores, dataEnviado, tipo.ToString());
     }
 }

@@ -29,6 +29,7 @@ namespace Dalririo.Ponto.Rep.Tests
             foreach (var ip in new[] { "127.0.0.11", "127.0.0.12", "127.0.0.13" })
                 Relogios.Gravar(ip, new RelogioSimulado
                 {
+                    Usuario = "admin",
                     Senha = "1234",
                     Registros = { Relogios.Registro(1, "12011223344", 8), Relogios.Registro(2, "55566677788", 9) }
                 });
@@ -55,6 +56,24 @@ namespace Dalririo.Ponto.Rep.Tests
             Assert.Equal(6L, Banco.Valor("SELECT COUNT(*) FROM APO906 WHERE SRE_COD_REP = 1"));
             Assert.Equal(true, Banco.Valor("SELECT ARE_STATUS_ENV FROM APOREE"));
             Assert.Contains("APOINREP", File.ReadAllText(Banco.ArquivoApoinrep));
+        }
+
+        [Fact]
+        public void Ciclo_com_relogios_controlid_idclass_e_idx()
+        {
+            Banco.Relogio(1, "ControlId", "IdClass", "127.0.0.11");
+            Banco.Relogio(2, "ControlId", "IdX", "127.0.0.12");
+            Banco.Vinculo(101, "ANA MARIA", 12011223344, "02");
+            Banco.Vinculo(102, "JOAO", 12055667788, "02");
+
+            Servico.Executar();
+
+            foreach (var (codigo, ip) in new[] { (1, "127.0.0.11"), (2, "127.0.0.12") })
+            {
+                var relogio = Relogios.Ler(ip);
+                Assert.Equal(("EMPRESA EXEMPLO LTDA", 2), (relogio.Empregador.RazaoSocial, relogio.Usuarios.Count));
+                Assert.Equal(3M, Banco.Valor("SELECT REL_NUM_NSR FROM APO001 WHERE REL_COD_REL = @p0", codigo));
+            }
         }
 
         [Fact]

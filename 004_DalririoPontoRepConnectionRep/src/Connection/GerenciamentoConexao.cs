@@ -16,6 +16,8 @@ namespace Dalririo.Ponto.Rep.Connection.Connection
             {
                 case FabricanteRelogio.TopData:
                     return new ConexaoInner(configuracao);
+                case FabricanteRelogio.ControlId:
+                    return new ConexaoControlId(configuracao);
                 default:
                     return null;
             }
