@@ -250,8 +250,10 @@ namespace Dalririo.Ponto.Rep.Connection.Rep
                     return false;
                 }
 
-                if (!AutenticarUsuario() && !tentandoNovamente)
+                if (!AutenticarUsuario())
                 {
+                    if (tentandoNovamente)
+                        return false;
                     LogEventos.GravarLog("Tentando conectar novamente");
                     return ConectarColetor(true);
                 }

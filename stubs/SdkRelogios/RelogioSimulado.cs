@@ -67,9 +67,10 @@ namespace SdkRelogios
         /// <summary>
         /// The clock at this IP, or null when no data file exists (no clock answers there).
         /// </summary>
-        public static RelogioSimulado Abrir(string ip)
+        public static RelogioSimulado Abrir(string ip) => AbrirArquivo(Path.Combine(Diretorio, (ip ?? "").Trim() + ".json"));
+
+        public static RelogioSimulado AbrirArquivo(string arquivo)
         {
-            var arquivo = Path.Combine(Diretorio, (ip ?? "").Trim() + ".json");
             if (!File.Exists(arquivo))
                 return null;
             var relogio = JsonConvert.DeserializeObject<RelogioSimulado>(File.ReadAllText(arquivo)) ?? new RelogioSimulado();

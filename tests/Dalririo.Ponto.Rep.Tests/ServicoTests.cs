@@ -3,6 +3,7 @@ using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Threading;
+using RelogioHenry;
 using SdkRelogios;
 using Xunit;
 
@@ -26,12 +27,12 @@ namespace Dalririo.Ponto.Rep.Tests
             Banco.Empresa("01;02;");
             Banco.Funcionario(101, "ANA MARIA", 12011223344, 11122233344, 20200101, coletores: "01");
             Banco.Funcionario(102, "JOAO", 12055667788, 55566677788, 20200101, coletores: "01");
-            foreach (var ip in new[] { "127.0.0.11", "127.0.0.12", "127.0.0.13" })
-                Relogios.Gravar(ip, new RelogioSimulado
+            for (var final = 1; final <= 3; final++)
+                Relogios.Gravar("127.0.0.1" + final, new RelogioSimulado
                 {
                     Usuario = "admin",
                     Senha = "1234",
-                    Registros = { Relogios.Registro(1, "12011223344", 8), Relogios.Registro(2, "55566677788", 9) }
+                    Registros = { Relogios.Registro(1, "12011223344", 6 + 2 * final), Relogios.Registro(2, "55566677788", 7 + 2 * final) }
                 });
         }
 
@@ -63,6 +64,37 @@ namespace Dalririo.Ponto.Rep.Tests
         {
             Banco.Relogio(1, "ControlId", "IdClass", "127.0.0.11");
             Banco.Relogio(2, "ControlId", "IdX", "127.0.0.12");
+
+            ConferirCicloDosDoisRelogios();
+        }
+
+        [Fact]
+        public void Ciclo_com_relogios_henry_hexa_e_prisma()
+        {
+            var hexa = new ServidorHenry(Path.Combine(Relogios.Pasta, "127.0.0.11.json"), "admin", "1234");
+            var prisma = new ServidorHenry(Path.Combine(Relogios.Pasta, "127.0.0.12.json"));
+            hexa.Iniciar(0);
+            prisma.Iniciar(0);
+            Banco.Relogio(1, "Henry", "Hexa", "127.0.0.1", porta: hexa.Porta);
+            Banco.Relogio(2, "Henry", "Prisma", "127.0.0.1", porta: prisma.Porta);
+
+            try
+            {
+                ConferirCicloDosDoisRelogios();
+            }
+            finally
+            {
+                hexa.Parar();
+                prisma.Parar();
+            }
+        }
+
+        /// <summary>
+        /// Clocks 1 and 2 (data files 127.0.0.11 and .12) get the company and both employees, and
+        /// their punches are collected.
+        /// </summary>
+        private static void ConferirCicloDosDoisRelogios()
+        {
             Banco.Vinculo(101, "ANA MARIA", 12011223344, "02");
             Banco.Vinculo(102, "JOAO", 12055667788, "02");
 
@@ -72,6 +104,7 @@ namespace Dalririo.Ponto.Rep.Tests
             {
                 var relogio = Relogios.Ler(ip);
                 Assert.Equal(("EMPRESA EXEMPLO LTDA", 2), (relogio.Empregador.RazaoSocial, relogio.Usuarios.Count));
+                Assert.Equal(2L, Banco.Valor("SELECT COUNT(*) FROM APO216 WHERE MCO_COD_REL = @p0", codigo));
                 Assert.Equal(3M, Banco.Valor("SELECT REL_NUM_NSR FROM APO001 WHERE REL_COD_REL = @p0", codigo));
             }
         }

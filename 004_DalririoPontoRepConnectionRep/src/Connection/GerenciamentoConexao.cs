@@ -16,6 +16,9 @@ namespace Dalririo.Ponto.Rep.Connection.Connection
             {
                 case FabricanteRelogio.TopData:
                     return new ConexaoInner(configuracao);
+                case FabricanteRelogio.Henry:
+                case FabricanteRelogio.EVO:
+                    return new ConexaoHenry(configuracao);
                 case FabricanteRelogio.ControlId:
                     return new ConexaoControlId(configuracao);
                 default:
