@@ -13,7 +13,12 @@ namespace Dalririo.Ponto.Rep.Repository.Core.Repositories
     public class BaseRepository
     {
         protected internal readonly HttpClient Client;
-        protected internal readonly string BaseUrl = "https://app.example/APIWPEREP";
+        protected internal readonly string BaseUrl = UrlNuvem + "/APIWPEREP";
+
+        /// <summary>
+        /// The cloud's base address: the CloudUrl setting, or https://app.example when blank.
+        /// </summary>
+        public static string UrlNuvem => string.IsNullOrWhiteSpace(Config.Retornar(AppConfig.CloudUrl)) ? "https://app.example" : Config.Retornar(AppConfig.CloudUrl).Trim().TrimEnd('/');
 
         public BaseRepository(HttpClient client)
         {

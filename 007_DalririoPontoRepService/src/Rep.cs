@@ -166,7 +166,7 @@ namespace Dalririo.Ponto.Rep.Service
                 {
                     var httpClient = new HttpClient();
 
-                    var response = httpClient.GetAsync("https://app.example/tlb").Result;
+                    var response = httpClient.GetAsync(Repository.Core.Repositories.BaseRepository.UrlNuvem + "/tlb").Result;
 
                     if (response.IsSuccessStatusCode)
                     {
@@ -212,13 +212,13 @@ namespace Dalririo.Ponto.Rep.Service
 
                 _timer.Enabled = true;
 
-                _timer.Elapsed += StartUp;
+                _timer.Elapsed += async (sender, e) => await StartUp(sender, e);
 
                 // The first cycle runs at once on its own thread instead of waiting a full
-                // interval.
+                // interval; the thread lives until the cycle ends.
                 _thread = new Thread(() =>
                 {
-                    StartUp(null, null);
+                    StartUp(null, null).Wait();
                 });
 
                 _thread.Start();
@@ -229,7 +229,7 @@ namespace Dalririo.Ponto.Rep.Service
             }
         }
 
-        private async void StartUp(object sender, ElapsedEventArgs e)
+        private async Task StartUp(object sender, ElapsedEventArgs e)
         {
             try
             {
@@ -490,7 +490,7 @@ namespace Dalririo.Ponto.Rep.Service
                     {
                         var client = new System.Net.Http.HttpClient();
                         client.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", tokenCloud);
-                        var response = await client.GetAsync("https://app.example/tlb");
+                        var response = await client.GetAsync(Repository.Core.Repositories.BaseRepository.UrlNuvem + "/tlb");
 
                         if (response.IsSuccessStatusCode)
                         {

@@ -8,6 +8,7 @@ namespace Dalririo.Ponto.Rep.Infra
     {
         public const string WpeRep = "wpe_rep";
         public const string AppConfigName = WpeRep;
+        public const string CloudUrl = "CloudUrl";
         public const string TempoServico = "TempoServico";
         public const string ExecutarListaIp = "ExecutarListaIp";
         public const string RepConnectionString = "RepConnectionString";
