@@ -10,6 +10,7 @@ namespace SdkRelogios
 {
     public class UsuarioRelogio
     {
+        public long Id { get; set; }
         public string Nome { get; set; }
         public string NomeExibicao { get; set; }
         public string Pis { get; set; }
@@ -57,6 +58,7 @@ namespace SdkRelogios
         public string NumeroSerie { get; set; } = "1";
         public List<UsuarioRelogio> Usuarios { get; set; } = new List<UsuarioRelogio>();
         public List<RegistroRelogio> Registros { get; set; } = new List<RegistroRelogio>();
+        public Dictionary<long, string> Imagens { get; set; } = new Dictionary<long, string>();
 
         [JsonIgnore]
         public string Arquivo { get; private set; }

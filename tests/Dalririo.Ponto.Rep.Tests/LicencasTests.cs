@@ -22,10 +22,7 @@ namespace Dalririo.Ponto.Rep.Tests
 
         public LicencasTests()
         {
-            var ouvinte = new TcpListener(IPAddress.Loopback, 0);
-            ouvinte.Start();
-            var porta = ((IPEndPoint)ouvinte.LocalEndpoint).Port;
-            ouvinte.Stop();
+            var porta = Servico.PortaLivre();
             _servidor = new ServidorLicencas.Servidor(porta, Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "versoes.json"));
             _servidor.Iniciar();
             Urls.BaseUrl = $"http://127.0.0.1:{porta}/licenca";

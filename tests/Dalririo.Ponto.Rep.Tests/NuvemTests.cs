@@ -22,7 +22,7 @@ namespace Dalririo.Ponto.Rep.Tests
     {
         private readonly ServidorNuvem.Servidor _nuvem;
         private readonly string _dados = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "nuvem-teste");
-        private readonly int _porta = PortaLivre();
+        private readonly int _porta = Servico.PortaLivre();
 
         public NuvemTests()
         {
@@ -36,15 +36,6 @@ namespace Dalririo.Ponto.Rep.Tests
         }
 
         public void Dispose() => _nuvem.Parar();
-
-        private static int PortaLivre()
-        {
-            var ouvinte = new TcpListener(IPAddress.Loopback, 0);
-            ouvinte.Start();
-            var porta = ((IPEndPoint)ouvinte.LocalEndpoint).Port;
-            ouvinte.Stop();
-            return porta;
-        }
 
         private static void Configurar(string token, int porta)
             => Banco.Configurar("wpe_rep=" + token, "CloudUrl=http://127.0.0.1:" + porta, "EnviarDataHora=true", "EnviarEmpresa=true", "EnviarFuncionarios=true");
@@ -97,7 +88,7 @@ namespace Dalririo.Ponto.Rep.Tests
         [Fact]
         public void Nuvem_fora_do_ar_agenda_nova_tentativa()
         {
-            Configurar("TOKEN", PortaLivre());
+            Configurar("TOKEN", Servico.PortaLivre());
 
             Assert.Contains("Erro ao iniciar. Agendando reconexão...", Servico.Executar("saas"));
         }

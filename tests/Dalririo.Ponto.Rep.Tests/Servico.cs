@@ -36,6 +36,15 @@ namespace Dalririo.Ponto.Rep.Tests
             return File.ReadAllText(Log);
         }
 
+        public static int PortaLivre()
+        {
+            var ouvinte = new TcpListener(IPAddress.Loopback, 0);
+            ouvinte.Start();
+            var porta = ((IPEndPoint)ouvinte.LocalEndpoint).Port;
+            ouvinte.Stop();
+            return porta;
+        }
+
         /// <summary>
         /// Accepts one SMTP session on a free loopback port and returns its text once QUIT arrives.
         /// </summary>

@@ -89,6 +89,30 @@ namespace Dalririo.Ponto.Rep.Tests
             }
         }
 
+        [Fact]
+        public void Ciclo_com_relogio_idface()
+        {
+            var porta = Servico.PortaLivre();
+            var idface = new RelogioIdFace.ServidorIdFace(porta, Path.Combine(Relogios.Pasta, "127.0.0.11.json"), "admin", "1234");
+            idface.Iniciar();
+            Banco.Relogio(1, "ControlId", "iDFace", "127.0.0.1", porta: porta);
+
+            try
+            {
+                Servico.Executar();
+            }
+            finally
+            {
+                idface.Parar();
+            }
+
+            var relogio = Relogios.Ler("127.0.0.11");
+            Assert.Equal(new[] { "12011223344", "12055667788" }, relogio.Usuarios.Select(u => u.Pis).OrderBy(p => p));
+            Assert.NotNull(relogio.DataHora);
+            Assert.Equal(2L, Banco.Valor("SELECT COUNT(*) FROM APO216 WHERE MCO_COD_REL = 1"));
+            Assert.Equal(3M, Banco.Valor("SELECT REL_NUM_NSR FROM APO001 WHERE REL_COD_REL = 1"));
+        }
+
         /// <summary>
         /// Clocks 1 and 2 (data files 127.0.0.11 and .12) get the company and both employees, and
         /// their punches are collected.

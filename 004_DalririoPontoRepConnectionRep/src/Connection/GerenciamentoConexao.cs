@@ -20,7 +20,9 @@ namespace Dalririo.Ponto.Rep.Connection.Connection
                 case FabricanteRelogio.EVO:
                     return new ConexaoHenry(configuracao);
                 case FabricanteRelogio.ControlId:
-                    return new ConexaoControlId(configuracao);
+                    return configuracao.Relogio.Modelo?.Trim().ToLower() == ControlId.iDFace.ToString().ToLower()
+                        ? new ConexaoControlIdFace(configuracao)
+                        : new ConexaoControlId(configuracao);
                 default:
                     return null;
             }

@@ -9,8 +9,11 @@ namespace Dalririo.Ponto.Rep.Connection.Enum
     {
         [Description("login")]
         Login,
-        [Description("session_initialize")]
-        Inicializar,
+        /// <summary>
+        /// The login opens the session: RepControlIdFace sends it without one.
+        /// </summary>
+        [Description("login")]
+        Inicializar = Login,
         [Description("session_is_valid")]
         SessaoValida,
         [Description("load_objects")]
@@ -26,6 +29,10 @@ namespace Dalririo.Ponto.Rep.Connection.Enum
         [Description("modify_objects")]
         ModificarObjetos,
         [Description("get_afd")]
-        BuscarAFD
+        BuscarAFD,
+        [Description("set_system_time")]
+        AlterarDataHora,
+        [Description("system_information")]
+        InformacoesSistema
     }
 }
