@@ -44,14 +44,14 @@ namespace Dalririo.Ponto.Rep.Tests
 
         private JArray Ler(string nome) => File.Exists(Path.Combine(_dados, nome + ".json")) ? JArray.Parse(File.ReadAllText(Path.Combine(_dados, nome + ".json"))) : new JArray();
 
-        private void Dados(string modelo = "InnerRepPlus")
+        private void Dados(string modelo = "InnerRepPlus", string ip = "127.0.0.11", int porta = 0)
         {
             Gravar("controle-versao", new ControleVersao { Versao = "17.02" });
             Gravar("configuracoes", new[] { new ConfiguracaoConexao
             {
                 Codigo = 1, NumeroSerie = 1001,
                 Relogio = { Fabricante = "TopData", Modelo = modelo, Empresa = 1, Local = "Portaria", GravarLog = 'S' },
-                Conexao = { Ip = "127.0.0.11", Senha = "1234", Cpf = 12345678909 }
+                Conexao = { Ip = ip, Porta = porta, Senha = "1234", Cpf = 12345678909 }
             } });
             Gravar("empresas", new[] { new Empresa { Id = 1, RazaoSocial = "EMPRESA EXEMPLO LTDA", NumeroInscricao = 12345678000199, TipoInscricao = TipoInscricao.Cnpj, StatusEnvio = StatusEnvioRep.NaoEnviado, Coletores = new long[] { 1 } } });
             Gravar("funcionarios-1", new[]
@@ -83,6 +83,28 @@ namespace Dalririo.Ponto.Rep.Tests
             Assert.NotEmpty(Ler("logs"));
             Assert.NotEmpty(Ler("status"));
             Assert.NotEmpty(Ler("integracoes"));
+        }
+
+        [Fact]
+        public void Ciclo_saas_com_innerface_envia_usuarios_e_a_nuvem_numera_as_marcacoes()
+        {
+            var porta = Servico.PortaLivre();
+            Dados("InnerFace", "127.0.0.1", porta);
+            var relogio = new RelogioInnerFace.ClienteInnerFace($"ws://127.0.0.1:{porta}/pub/chat", Path.Combine(Relogios.Pasta, "127.0.0.11.json"));
+            relogio.Iniciar();
+
+            try
+            {
+                Servico.Executar("saas");
+            }
+            finally
+            {
+                relogio.Parar();
+            }
+
+            Assert.Equal(new long[] { 12011223344, 12055667788 }, Relogios.Ler("127.0.0.11").Usuarios.Select(u => u.Id).OrderBy(i => i));
+            Assert.Equal(new[] { (1L, 12011223344L), (2L, 12055667788L) }, Ler("marcacoes").Select(m => ((long)m["nsr"], (long)m["funcionario"])));
+            Assert.Equal((int)OrigemBatida.BiometriaFacial, (int)Ler("marcacoes")[0]["origemBatida"]);
         }
 
         [Fact]

@@ -149,6 +149,18 @@ namespace Dalririo.Ponto.Rep.Tests
         }
 
         [Fact]
+        public void Innerface_sem_token_e_bloqueado_e_o_proximo_relogio_segue()
+        {
+            Banco.Relogio(1, "TopData", "InnerFace", "127.0.0.11");
+            Banco.Relogio(2, "TopData", "InnerRepPlus", "127.0.0.12");
+
+            var log = Servico.Executar();
+
+            Assert.Contains("REP: 1 - Execução bloqueada. Equipamentos TopData InnerFace só podem ser utilizados em ambiente SaaS.", log);
+            Assert.NotNull(Relogios.Ler("127.0.0.12").DataHora);
+        }
+
+        [Fact]
         public void Versao_anterior_a_17_02_nao_executa_ciclo()
         {
             Banco.Executar("UPDATE APO900 SET VER_NUM_VERSAO = @p0", "17.01");

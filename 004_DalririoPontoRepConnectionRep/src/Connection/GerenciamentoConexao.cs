@@ -15,7 +15,9 @@ namespace Dalririo.Ponto.Rep.Connection.Connection
             switch (configuracao.Relogio.FabricanteRelogio)
             {
                 case FabricanteRelogio.TopData:
-                    return new ConexaoInner(configuracao);
+                    return configuracao.Relogio.Modelo?.Trim().ToLower() == Topdata.InnerFace.ToString().ToLower()
+                        ? new ConexaoInnerFace(configuracao)
+                        : new ConexaoInner(configuracao);
                 case FabricanteRelogio.Henry:
                 case FabricanteRelogio.EVO:
                     return new ConexaoHenry(configuracao);
