@@ -2,44 +2,10 @@
 // here: the members the project calls, working on the simulated clock's data file.
 namespace Sdk_Inner_Rep
 {
-    public class InnerRepPlusSDK : InnerSimulado
+    public class InnerRepPlusSDK : InnerPlusSimulado
     {
         public enum ParametrosComunicacao { Sucesso = 0, SemComunicacao = 1 }
-        public enum HorarioVerao { Sucesso = 0, DataInvalida = 1 }
-        public enum ResultadoComunicacaoEnum { Sucesso = 0, SemComunicacao = 1 }
-        public enum CadastroEmpregador { Sucesso = 0, DadosInvalidos = 1 }
-        public enum ConfigInnerRep { Sucesso = 0, LocalInvalido = 1 }
         public enum InclusaoEmpregado { Sucesso = 0, PisInvalido = 1 }
-
-        public int DefinirParametrosComunicacao(string cpf, string ip, string senha, int ping) => Definir(ip, senha);
-
-        public int DefinirPortaComunicacao(int porta) => Sucesso;
-
-        public int DefinirHorarioVeraoSemMinutos(int diaInicio, int mesInicio, int anoInicio, int diaFim, int mesFim, int anoFim)
-        {
-            Verao = DataVerao(diaInicio, mesInicio, anoInicio) + "-" + DataVerao(diaFim, mesFim, anoFim);
-            return Sucesso;
-        }
-
-        public int EnviarHorarioVerao() => EnviarVerao();
-        public int EnviarRelogio() => EnviarHorario();
-        public int LerStatusPapel() => LerPapel();
-
-        public int DefinirEmpregador(string razaoSocial, string inscricao, string cei, int tipo)
-        {
-            if (string.IsNullOrWhiteSpace(razaoSocial) || string.IsNullOrWhiteSpace(inscricao))
-                return (int)CadastroEmpregador.DadosInvalidos;
-            Empregador = new SdkRelogios.EmpregadorRelogio { RazaoSocial = razaoSocial, Inscricao = inscricao, Cei = cei, Tipo = tipo };
-            return Sucesso;
-        }
-
-        public int DefinirLocal(string local)
-        {
-            Local = local;
-            return Sucesso;
-        }
-
-        public int EnviarEmpregador() => EnviarEmpregadorLocal();
 
         public void InicializarListaEmpregados() => Lista.Clear();
 
@@ -59,20 +25,7 @@ namespace Sdk_Inner_Rep
         public int SolicitarListaEmpregados() => SolicitarUsuarios();
         public int LerQuantidadeEmpregados() => QuantidadeUsuarios;
         public int LerPosicaoEmpregado(int posicao) => LerUsuario(posicao);
-        public string LerNome() => Atual.Nome;
-        public string LerNomeExibicao() => Atual.NomeExibicao;
         public string LerPis() => Atual.Pis;
-        public string LerSenha() => Atual.Senha;
-        public string LerVerificarBiometria() => Atual.Biometria ? "1" : "0";
-        public string LerCartaoBarras() => Atual.Cartao;
-        public string LerCartaoProx() => Atual.CartaoProx;
-        public string LerTeclado() => Atual.Teclado;
-        public int SolicitarRegistrosNsr(int nsr) => SolicitarRegistros(nsr);
-        public int ReceberRegistro() => ReceberProximo();
-        public string LerRegistro() => RegistroAtual;
-        public void FinalizarLeituraRegistros() => FinalizarRegistros();
-        public string LerVersaoFirmware() => Ler(r => r.Firmware);
-        public string LerNumeroSerie() => Ler(r => r.NumeroSerie);
         public string LerNumUltimoNsr() => Ler(r => r.UltimoNsr.ToString());
     }
 }

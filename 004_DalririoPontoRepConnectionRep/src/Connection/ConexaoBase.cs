@@ -30,6 +30,12 @@ namespace Dalririo.Ponto.Rep.Connection.Connection
         }
     
         /// <summary>
+        /// The company's registration with its digits: 11 for a CPF, 14 otherwise.
+        /// </summary>
+        protected static string NumeroInscricao(Empresa empresa)
+            => empresa.NumeroInscricao.ToString().PadLeft(empresa.TipoInscricao == Domain.Enum.TipoInscricao.Cpf ? 11 : 14, '0');
+
+        /// <summary>
         /// Reads the punch records (AFD type 3: NSR(9), 3, ddMMyyyy, HHmm, PIS/CPF(12)) from the
         /// lines given, keeping those from the NSR or the date asked; the next NSR is the highest
         /// read plus one, or the one asked when nothing is new.

@@ -44,7 +44,7 @@ namespace Dalririo.Ponto.Rep.Connection.Connection.Rep
 
         public StatusEnvioRep EnviarEmpresa(Empresa empresa)
         {
-            var numeroInscricao = empresa.NumeroInscricao.ToString().PadLeft(empresa.TipoInscricao == TipoInscricao.Cpf ? 11 : 14, '0');
+            var numeroInscricao = NumeroInscricao(empresa);
             var (sucesso, cadastroExiste) = _rep.Metodos.EnviarEmpregador(numeroInscricao, (int)empresa.TipoInscricao, string.Empty, empresa.RazaoSocial, empresa.Local);
             LogEventos.GravarLog("Empregador enviado: ", sucesso, cadastroExiste ? " (já cadastrado)" : string.Empty, " ", _rep.UltimoLog);
             return Status(sucesso);

@@ -40,7 +40,7 @@ namespace Dalririo.Ponto.Rep.Connection.Connection.Rep
             => LerRegistrosAfd(LerRegistros(ComandoHenry.RetornoRegistro(dataInicio, _tamanhoPagina), 1), 1, dataInicio, configuracao);
 
         public StatusEnvioRep EnviarEmpresa(Empresa empresa)
-            => Enviar(ComandoHenry.Empresa((int)empresa.TipoInscricao, empresa.NumeroInscricao.ToString().PadLeft(empresa.TipoInscricao == TipoInscricao.Cpf ? 11 : 14, '0'), string.Empty, empresa.RazaoSocial, empresa.Local));
+            => Enviar(ComandoHenry.Empresa((int)empresa.TipoInscricao, NumeroInscricao(empresa), string.Empty, empresa.RazaoSocial, empresa.Local));
 
         public List<Funcionario> SincronizarFuncionarios(List<Funcionario> funcionarios, ConfiguracaoConexao configuracao)
         {

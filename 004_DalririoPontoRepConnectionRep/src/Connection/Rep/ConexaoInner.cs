@@ -41,7 +41,7 @@ namespace Dalririo.Ponto.Rep.Connection.Connection.Rep
 
         public StatusEnvioRep EnviarEmpresa(Empresa empresa)
         {
-            var numeroInscricao = empresa.NumeroInscricao.ToString().PadLeft(empresa.TipoInscricao == TipoInscricao.Cpf ? 11 : 14, '0');
+            var numeroInscricao = NumeroInscricao(empresa);
             _rep.EmpresaEnviada = _rep.VerificarConexao("enviar a empresa") && _rep.Metodos.EnviarEmpresa(empresa, numeroInscricao, (int)empresa.TipoInscricao);
             return _rep.EmpresaEnviada ? StatusEnvioRep.Enviado : StatusEnvioRep.Falha;
         }
