@@ -93,6 +93,29 @@ namespace Dalririo.Ponto.Rep.Tests
             Assert.Equal("EMPRESA EXEMPLO LTDA", relogio.Empregador.RazaoSocial);
         }
 
+        [Fact]
+        public async System.Threading.Tasks.Task Servico_envia_horario_de_verao_le_o_papel_e_filtra_relogios()
+        {
+            Banco.Configurar();
+            Banco.Limpar();
+            Banco.Relogio(1, "TopData", "InnerRepPlus", Ip);
+            var configuracao = Configuracao("InnerRepPlus");
+            configuracao.Envios.EnviaHorarioVerao = true;
+            configuracao.Envios.DataInicioHorarioDeVerao = new DateTime(2026, 10, 18);
+            configuracao.Envios.DataFimHorarioDeVerao = new DateTime(2027, 2, 21);
+            var servico = new Domain.Service.ConfiguracaoConexaoService(new Repository.Repositories.ConfiguracaoConexaoRepository(), new Repository.Repositories.LogRepository(), new Repository.Repositories.StatusRepository());
+            var conexao = GerenciamentoConexao.RetornaConexao(configuracao);
+            conexao.ConectarRep();
+
+            await servico.EnviarHorarioVerao(conexao, configuracao);
+            await servico.RetornarStatusPapel(conexao, configuracao);
+
+            Assert.Equal("18/10/26-21/02/27", Relogios.Ler(Ip).HorarioVerao);
+            Assert.Equal((StatusEnvioRep.Enviado, StatusPapelBobina.CODIGO_NONE), (configuracao.Status.StatusEnvioHorarioDeVerao, configuracao.Status.StatusPapelBobina));
+            Assert.Equal(new long[] { 1 }, (await servico.RetornarConfiguracoes("top", "plus")).Select(c => c.Codigo));
+            Assert.Empty(await servico.RetornarConfiguracoes("henry"));
+        }
+
         [Theory]
         [InlineData("InnerRepPlus")]
         [InlineData("Bio")]
