@@ -8,7 +8,6 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Net;
-using System.Text;
 using System.Threading;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
@@ -16,72 +15,33 @@ using SdkRelogios;
 
 namespace RelogioIdFace
 {
-    public class ServidorIdFace
+    public class ServidorIdFace : Stubs.ServidorHttp
     {
-        private readonly HttpListener _ouvinte = new HttpListener();
         private readonly string _arquivo;
         private readonly string _usuario;
         private readonly string _senha;
         private readonly HashSet<string> _sessoes = new HashSet<string>();
-        private readonly object _trava = new object();
 
-        public ServidorIdFace(int porta, string arquivo, string usuario, string senha)
+        public ServidorIdFace(int porta, string arquivo, string usuario, string senha) : base(porta)
         {
             _arquivo = arquivo;
             _usuario = usuario;
             _senha = senha;
-            _ouvinte.Prefixes.Add($"http://127.0.0.1:{porta}/");
         }
 
-        public void Iniciar()
+        protected override (int, string, string) Responder(HttpListenerRequest pedido, string entrada)
         {
-            _ouvinte.Start();
-            new Thread(() =>
-            {
-                while (_ouvinte.IsListening)
-                {
-                    try
-                    {
-                        Atender(_ouvinte.GetContext());
-                    }
-                    catch (HttpListenerException)
-                    {
-                    }
-                }
-            }) { IsBackground = true }.Start();
-        }
-
-        public void Parar() => _ouvinte.Stop();
-
-        private void Atender(HttpListenerContext contexto)
-        {
-            string entrada;
-            using (var leitor = new StreamReader(contexto.Request.InputStream, Encoding.UTF8))
-                entrada = leitor.ReadToEnd();
-            var acao = Path.GetFileNameWithoutExtension(contexto.Request.Url.AbsolutePath);
+            var acao = Path.GetFileNameWithoutExtension(pedido.Url.AbsolutePath);
             var corpo = string.IsNullOrWhiteSpace(entrada) ? new JObject() : JObject.Parse(entrada);
-            var sessao = contexto.Request.QueryString["session"];
-            int status;
-            string resposta;
-            lock (_trava)
-            {
-                if (acao == "login")
-                    (status, resposta) = (string)corpo["login"] == _usuario && (string)corpo["password"] == _senha
-                        ? (200, new JObject { ["session"] = Sessao() }.ToString())
-                        : (401, new JObject { ["code"] = 401, ["error"] = "Usuário ou senha inválidos" }.ToString());
-                else if (acao == "session_is_valid")
-                    (status, resposta) = (200, new JObject { ["session_is_valid"] = sessao != null && _sessoes.Contains(sessao) }.ToString());
-                else if (sessao == null || !_sessoes.Contains(sessao))
-                    (status, resposta) = (401, new JObject { ["code"] = 401, ["error"] = "Sessão inválida" }.ToString());
-                else
-                    (status, resposta) = Executar(acao, corpo);
-            }
-
-            var bytes = Encoding.UTF8.GetBytes(resposta);
-            contexto.Response.StatusCode = status;
-            contexto.Response.ContentType = acao == "get_afd" ? "text/plain" : "application/json";
-            contexto.Response.OutputStream.Write(bytes, 0, bytes.Length);
-            contexto.Response.Close();
+            var sessao = pedido.QueryString["session"];
+            var (status, resposta) = acao == "login"
+                ? ((string)corpo["login"] == _usuario && (string)corpo["password"] == _senha
+                    ? (200, new JObject { ["session"] = Sessao() }.ToString())
+                    : (401, new JObject { ["code"] = 401, ["error"] = "Usuário ou senha inválidos" }.ToString()))
+                : acao == "session_is_valid" ? (200, new JObject { ["session_is_valid"] = sessao != null && _sessoes.Contains(sessao) }.ToString())
+                : sessao == null || !_sessoes.Contains(sessao) ? (401, new JObject { ["code"] = 401, ["error"] = "Sessão inválida" }.ToString())
+                : Executar(acao, corpo);
+            return (status, acao == "get_afd" ? "text/plain" : "application/json", resposta);
         }
 
         private string Sessao()

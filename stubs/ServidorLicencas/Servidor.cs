@@ -8,63 +8,33 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Net;
-using System.Text;
 using System.Threading;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 
 namespace ServidorLicencas
 {
-    public class Servidor
+    public class Servidor : Stubs.ServidorHttp
     {
-        private readonly HttpListener _ouvinte = new HttpListener();
         private readonly string _arquivoVersoes;
 
-        public Servidor(int porta, string arquivoVersoes)
+        public Servidor(int porta, string arquivoVersoes) : base(porta)
         {
             _arquivoVersoes = arquivoVersoes;
-            _ouvinte.Prefixes.Add($"http://127.0.0.1:{porta}/");
         }
 
-        public void Iniciar()
+        protected override (int, string, string) Responder(HttpListenerRequest pedido, string entrada)
         {
-            _ouvinte.Start();
-            new Thread(() =>
-            {
-                while (_ouvinte.IsListening)
-                {
-                    try
-                    {
-                        Responder(_ouvinte.GetContext());
-                    }
-                    catch (HttpListenerException)
-                    {
-                    }
-                }
-            }) { IsBackground = true }.Start();
-        }
-
-        public void Parar() => _ouvinte.Stop();
-
-        private void Responder(HttpListenerContext contexto)
-        {
-            var segmentos = contexto.Request.Url.AbsolutePath.Split(new[] { '/' }, StringSplitOptions.RemoveEmptyEntries).ToList();
+            var segmentos = pedido.Url.AbsolutePath.Split(new[] { '/' }, StringSplitOptions.RemoveEmptyEntries).ToList();
             var indice = segmentos.IndexOf("VersaoSistema");
-            var (status, tipo, corpo) = (403, "text/plain", "Licença recusada");
-            if (indice >= 0 && indice + 1 < segmentos.Count)
-            {
-                var versoes = JsonConvert.DeserializeObject<Dictionary<string, Dictionary<string, JObject>>>(File.ReadAllText(_arquivoVersoes));
-                var vertical = contexto.Request.QueryString["vertical"] ?? "";
-                (status, tipo, corpo) = versoes.TryGetValue(segmentos[indice + 1], out var verticais) && verticais.TryGetValue(vertical, out var versao)
-                    ? (200, "application/json", JsonConvert.SerializeObject(new { IsValid = true, Data = versao }))
-                    : (404, "text/plain", "Versão não encontrada");
-            }
+            if (indice < 0 || indice + 1 >= segmentos.Count)
+                return (403, "text/plain", "Licença recusada");
 
-            var bytes = Encoding.UTF8.GetBytes(corpo);
-            contexto.Response.StatusCode = status;
-            contexto.Response.ContentType = tipo + "; charset=utf-8";
-            contexto.Response.OutputStream.Write(bytes, 0, bytes.Length);
-            contexto.Response.Close();
+            var versoes = JsonConvert.DeserializeObject<Dictionary<string, Dictionary<string, JObject>>>(File.ReadAllText(_arquivoVersoes));
+            var vertical = pedido.QueryString["vertical"] ?? "";
+            return versoes.TryGetValue(segmentos[indice + 1], out var verticais) && verticais.TryGetValue(vertical, out var versao)
+                ? (200, "application/json", JsonConvert.SerializeObject(new { IsValid = true, Data = versao }))
+                : (404, "text/plain", "Versão não encontrada");
         }
 
         public static void Main(string[] args)

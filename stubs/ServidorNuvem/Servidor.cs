@@ -10,7 +10,6 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Net;
-using System.Text;
 using System.Text.RegularExpressions;
 using System.Threading;
 using Newtonsoft.Json;
@@ -18,72 +17,25 @@ using Newtonsoft.Json.Linq;
 
 namespace ServidorNuvem
 {
-    public class Servidor
+    public class Servidor : Stubs.ServidorHttp
     {
-        private readonly HttpListener _ouvinte = new HttpListener();
         private readonly string _token;
         private readonly string _pasta;
-        private readonly object _trava = new object();
 
-        public Servidor(int porta, string token, string pasta)
+        public Servidor(int porta, string token, string pasta) : base(porta)
         {
             _token = token;
             _pasta = pasta;
-            _ouvinte.Prefixes.Add($"http://127.0.0.1:{porta}/");
         }
 
-        public void Iniciar()
+        protected override (int, string, string) Responder(HttpListenerRequest pedido, string entrada)
         {
-            _ouvinte.Start();
-            new Thread(() =>
-            {
-                while (_ouvinte.IsListening)
-                {
-                    try
-                    {
-                        var contexto = _ouvinte.GetContext();
-                        ThreadPool.QueueUserWorkItem(_ => Atender(contexto));
-                    }
-                    catch (HttpListenerException)
-                    {
-                    }
-                }
-            }) { IsBackground = true }.Start();
-        }
-
-        public void Parar() => _ouvinte.Stop();
-
-        private void Atender(HttpListenerContext contexto)
-        {
-            var (status, corpo) = (404, "");
-            try
-            {
-                var caminho = contexto.Request.Url.AbsolutePath.TrimEnd('/');
-                var metodo = contexto.Request.HttpMethod;
-                string entrada;
-                using (var leitor = new StreamReader(contexto.Request.InputStream, Encoding.UTF8))
-                    entrada = leitor.ReadToEnd();
-
-                if (caminho == "/tlb")
-                    (status, corpo) = (200, "{}");
-                else if (!caminho.StartsWith("/APIWPEREP/api/"))
-                    (status, corpo) = (404, "");
-                else if (contexto.Request.Headers["wpe_token"] != _token)
-                    (status, corpo) = (401, "{\"message\":\"Token inválido\"}");
-                else
-                    lock (_trava)
-                        (status, corpo) = Rota(metodo, caminho.Substring("/APIWPEREP/api/".Length), entrada);
-            }
-            catch (Exception ex)
-            {
-                (status, corpo) = (500, JsonConvert.SerializeObject(new { message = ex.Message }));
-            }
-
-            var bytes = Encoding.UTF8.GetBytes(corpo);
-            contexto.Response.StatusCode = status;
-            contexto.Response.ContentType = "application/json; charset=utf-8";
-            contexto.Response.OutputStream.Write(bytes, 0, bytes.Length);
-            contexto.Response.Close();
+            var caminho = pedido.Url.AbsolutePath.TrimEnd('/');
+            var (status, corpo) = caminho == "/tlb" ? (200, "{}")
+                : !caminho.StartsWith("/APIWPEREP/api/") ? (404, "")
+                : pedido.Headers["wpe_token"] != _token ? (401, "{\"message\":\"Token inválido\"}")
+                : Rota(pedido.HttpMethod, caminho.Substring("/APIWPEREP/api/".Length), entrada);
+            return (status, "application/json", corpo);
         }
 
         private (int, string) Rota(string metodo, string rota, string entrada)
