@@ -18,7 +18,7 @@ namespace Dalririo.Ponto.Rep.Repository.Core.Repositories
         /// <summary>
         /// The cloud's base address: the CloudUrl setting, or https://app.example when blank.
         /// </summary>
-        public static string UrlNuvem => string.IsNullOrWhiteSpace(Config.Retornar(AppConfig.CloudUrl)) ? "https://app.example" : Config.Retornar(AppConfig.CloudUrl).Trim().TrimEnd('/');
+        public static string UrlNuvem => Config.Retornar(AppConfig.CloudUrl) is var url && !string.IsNullOrWhiteSpace(url) ? url.TrimEnd('/') : "https://app.example";
 
         public BaseRepository(HttpClient client)
         {

@@ -26,15 +26,17 @@ namespace Dalririo.Ponto.Rep.Infra
 
         public static string Retornar(string chave) => Retornar(chave, NomePadrao);
 
+        /// <summary>
+        /// Index of the line that sets the key (comment lines start with #), or -1.
+        /// </summary>
+        private static int Indice(List<string> linhas, string chave)
+            => linhas.FindIndex(linha => !linha.TrimStart().StartsWith("#") && linha.IndexOf('=') > 0 && linha.Substring(0, linha.IndexOf('=')).Trim() == chave);
+
         public static string Retornar(string chave, string nomeConfiguracao)
         {
-            foreach (var linha in Linhas(nomeConfiguracao))
-            {
-                var posicao = linha.IndexOf('=');
-                if (!linha.TrimStart().StartsWith("#") && posicao > 0 && linha.Substring(0, posicao).Trim() == chave)
-                    return linha.Substring(posicao + 1).Trim();
-            }
-            return "";
+            var linhas = Linhas(nomeConfiguracao);
+            var indice = Indice(linhas, chave);
+            return indice < 0 ? "" : linhas[indice].Substring(linhas[indice].IndexOf('=') + 1).Trim();
         }
 
         public static T Retornar<T>(string chave)
@@ -48,7 +50,7 @@ namespace Dalririo.Ponto.Rep.Infra
         public static void Salvar(string chave, string valor, string nomeConfiguracao)
         {
             var linhas = Linhas(nomeConfiguracao);
-            var indice = linhas.FindIndex(x => x.Contains("=") && x.Substring(0, x.IndexOf('=')).Trim() == chave);
+            var indice = Indice(linhas, chave);
             if (indice < 0)
                 linhas.Add($"{chave}={valor}");
             else

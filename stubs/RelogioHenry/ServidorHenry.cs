@@ -93,7 +93,10 @@ namespace RelogioHenry
             var hexa = _usuario != null;
 
             if (comando == "RA")
-                return (0, Convert.ToBase64String(_rsa.ExportParameters(false).Modulus) + "]" + Convert.ToBase64String(_rsa.ExportParameters(false).Exponent));
+            {
+                var chavePublica = _rsa.ExportParameters(false);
+                return (0, Convert.ToBase64String(chavePublica.Modulus) + "]" + Convert.ToBase64String(chavePublica.Exponent));
+            }
             if (comando == "EA")
             {
                 var campos = Codificacao.GetString(_rsa.Decrypt(Convert.FromBase64String(dados), false)).Split(']');

@@ -38,7 +38,7 @@ namespace Controlid
 
         public bool CarregarUsuarios(out Usuario[] usuarios)
         {
-            var relogio = _ip == null ? null : RelogioSimulado.Abrir(_ip);
+            var relogio = Relogio();
             usuarios = relogio?.Usuarios.Select(u => new Usuario { Pis = u.Pis, Nome = u.Nome, Matricula = RelogioSimulado.Numero(u.Cartao) }).ToArray() ?? new Usuario[0];
             return relogio != null;
         }
@@ -48,21 +48,21 @@ namespace Controlid
         /// </summary>
         public bool BuscarAFD(long nsr, out string afd)
         {
-            var relogio = _ip == null ? null : RelogioSimulado.Abrir(_ip);
+            var relogio = Relogio();
             afd = relogio == null ? string.Empty : string.Join("\r\n", relogio.RegistrosDesde(nsr).Select(r => r.Afd()));
             return relogio != null;
         }
 
         public bool LerStatusPapel(out int status)
         {
-            var relogio = _ip == null ? null : RelogioSimulado.Abrir(_ip);
+            var relogio = Relogio();
             status = relogio?.StatusPapel ?? -1;
             return relogio != null;
         }
 
-        public string LerFirmware() => _ip == null ? string.Empty : RelogioSimulado.Abrir(_ip)?.Firmware ?? string.Empty;
+        public string LerFirmware() => Relogio()?.Firmware ?? string.Empty;
 
-        public string LerNumeroSerie() => _ip == null ? string.Empty : RelogioSimulado.Abrir(_ip)?.NumeroSerie ?? string.Empty;
+        public string LerNumeroSerie() => Relogio()?.NumeroSerie ?? string.Empty;
 
         public string LastLog() => _log;
 
@@ -73,9 +73,14 @@ namespace Controlid
             public long Matricula { get; set; }
         }
 
+        /// <summary>
+        /// The connected clock, or null when not connected.
+        /// </summary>
+        private RelogioSimulado Relogio() => _ip == null ? null : RelogioSimulado.Abrir(_ip);
+
         private bool Alterar(System.Action<RelogioSimulado> alteracao)
         {
-            var relogio = _ip == null ? null : RelogioSimulado.Abrir(_ip);
+            var relogio = Relogio();
             if (relogio == null)
                 return false;
             alteracao(relogio);

@@ -45,24 +45,21 @@ namespace Dalririo.Ponto.Rep.Tests
                 Executar("DELETE FROM " + tabela);
         }
 
-        public static int Executar(string sql, params object[] valores)
-        {
-            using var conexao = new MySqlConnection(Conexao);
-            conexao.Open();
-            using var comando = new MySqlCommand(sql, conexao);
-            for (var i = 0; i < valores.Length; i++)
-                comando.Parameters.AddWithValue("@p" + i, valores[i]);
-            return comando.ExecuteNonQuery();
-        }
+        public static int Executar(string sql, params object[] valores) => Comando(sql, valores, c => c.ExecuteNonQuery());
 
-        public static object Valor(string sql, params object[] valores)
+        public static object Valor(string sql, params object[] valores) => Comando(sql, valores, c => c.ExecuteScalar());
+
+        /// <summary>
+        /// Runs the SQL with the values as @p0, @p1...
+        /// </summary>
+        private static T Comando<T>(string sql, object[] valores, Func<MySqlCommand, T> execucao)
         {
             using var conexao = new MySqlConnection(Conexao);
             conexao.Open();
             using var comando = new MySqlCommand(sql, conexao);
             for (var i = 0; i < valores.Length; i++)
                 comando.Parameters.AddWithValue("@p" + i, valores[i]);
-            return comando.ExecuteScalar();
+            return execucao(comando);
         }
     
         /// <summary>

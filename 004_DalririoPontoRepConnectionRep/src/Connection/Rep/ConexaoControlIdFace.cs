@@ -61,7 +61,7 @@ namespace Dalririo.Ponto.Rep.Connection.Connection.Rep
 
             if (_configuracao.Envios.ExcluiFuncionario)
                 foreach (var funcionario in funcionarios.Where(f => f.Tipo == 'E'))
-                    funcionario.StatusEnvio = _rep.ApagarObjeto(_configuracao, Filtro(funcionario)) > 0 ? StatusEnvioRep.Enviado : StatusEnvioRep.Falha;
+                    funcionario.StatusEnvio = _rep.ApagarObjeto(_configuracao, PorRegistro(funcionario).Filtros) > 0 ? StatusEnvioRep.Enviado : StatusEnvioRep.Falha;
 
             return funcionarios;
         }
@@ -76,8 +76,11 @@ namespace Dalririo.Ponto.Rep.Connection.Connection.Rep
 
         public string RetornarNumeroSerie() => InformacaoSistema("serial");
 
-        private static Usuario.Filtro Filtro(Funcionario funcionario)
-            => new Usuario().AdicionarFiltro(Comparador.Igual, new Usuario.Parametros { Registro = funcionario.Pis.ToString() }).Filtros;
+        /// <summary>
+        /// The users whose registration is the employee's PIS/CPF.
+        /// </summary>
+        private static Usuario PorRegistro(Funcionario funcionario)
+            => new Usuario().AdicionarFiltro(Comparador.Igual, new Usuario.Parametros { Registro = funcionario.Pis.ToString() });
 
         /// <summary>
         /// Changes the user with this registration, or creates it; then sends the photo when the
@@ -86,11 +89,11 @@ namespace Dalririo.Ponto.Rep.Connection.Connection.Rep
         private bool EnviarFuncionario(Funcionario funcionario)
         {
             var dados = new Usuario.Parametros { Registro = funcionario.Pis.ToString(), Nome = funcionario.Nome };
-            var existente = new Usuario().AdicionarFiltro(Comparador.Igual, new Usuario.Parametros { Registro = dados.Registro }).Get(_configuracao)?.FirstOrDefault();
+            var existente = PorRegistro(funcionario).Get(_configuracao)?.FirstOrDefault();
             var id = existente?.Id;
             if (existente != null)
             {
-                if (_rep.AlterarObjeto(_configuracao, dados, Filtro(funcionario)) == 0)
+                if (_rep.AlterarObjeto(_configuracao, dados, PorRegistro(funcionario).Filtros) == 0)
                     return false;
             }
             else
