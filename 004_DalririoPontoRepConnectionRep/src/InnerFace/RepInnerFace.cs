@@ -225,8 +225,9 @@ namespace Dalririo.Ponto.Rep.Connection.Rep.InnerFace
 
         private string EnviarFuncionario(string parametrosJson)
         {
+            var pendente = InnerFaceHandler.EsperarRespostaAsync();
             InnerFaceHandler.ConexaoAtual.EnviarComando(parametrosJson);
-            return InnerFaceHandler.EsperarRespostaAsync().Result;
+            return pendente.Result;
         }
 
         public T RetornarRespostaConexao<T>(string ip, AcaoConexao action, string parametrosJson, int porta = 80) where T : class
@@ -290,9 +291,19 @@ namespace Dalririo.Ponto.Rep.Connection.Rep.InnerFace
             using var ctsGeral = CancellationTokenSource.CreateLinkedTokenSource(ct);
             ctsGeral.CancelAfter(TimeSpan.FromMinutes(10)); // tempo total máximo do ciclo
 
+            // Espera de uma página: aqui sim, use um timeout por página; arma o TCS ANTES de enviar
+            CancellationTokenSource ctsPagina = null;
+            Task<string> ArmarPagina()
+            {
+                ctsPagina = CancellationTokenSource.CreateLinkedTokenSource(ctsGeral.Token);
+                ctsPagina.CancelAfter(TimeSpan.FromSeconds(60));
+                return InnerFaceHandler.EsperarRespostaAsync(ctsPagina.Token);
+            }
+
             try
             {
                 // Envia a primeira página
+                var pendente = ArmarPagina();
                 conn.EnviarComando(cmd.ToJson());
 
                 while (true)
@@ -301,10 +312,9 @@ namespace Dalririo.Ponto.Rep.Connection.Rep.InnerFace
 
                     try
                     {
-                        // Espera essa página: aqui sim, use um timeout por página
-                        using var ctsPagina = CancellationTokenSource.CreateLinkedTokenSource(ctsGeral.Token);
-                        ctsPagina.CancelAfter(TimeSpan.FromSeconds(60));
-                        payload = await InnerFaceHandler.EsperarRespostaAsync(ctsPagina.Token);
+                        // Espera essa página
+                        using (ctsPagina)
+                            payload = await pendente;
                     }
                     catch (OperationCanceledException)
                     {
@@ -348,6 +358,7 @@ namespace Dalririo.Ponto.Rep.Connection.Rep.InnerFace
                     {
                         // Não precisa “esperar novamente” o WS; ele já recebe tudo. Se você não envia nada aqui,
                         // o equipamento pode não reenviar já que o ciclo de leitura está processando a anterior.
+                        pendente = ArmarPagina();
                         conn.EnviarComando(json);
                     }
                     catch (Exception)
@@ -391,8 +402,9 @@ namespace Dalririo.Ponto.Rep.Connection.Rep.InnerFace
                 usuario.Foto
             ).ToJson();
 
+            var pendente = InnerFaceHandler.EsperarRespostaAsync();
             InnerFaceHandler.ConexaoAtual.EnviarComando(parametrosJson);
-            RespostaEnvioFuncionario resposta = JsonConvert.DeserializeObject<RespostaEnvioFuncionario>(InnerFaceHandler.EsperarRespostaAsync().Result);
+            RespostaEnvioFuncionario resposta = JsonConvert.DeserializeObject<RespostaEnvioFuncionario>(pendente.Result);
             return resposta;
         }
 
@@ -416,9 +428,10 @@ namespace Dalririo.Ponto.Rep.Connection.Rep.InnerFace
 
             string parametrosJson = comando.ToJson();
 
+            var pendente = InnerFaceHandler.EsperarRespostaAsync();
             InnerFaceHandler.ConexaoAtual.EnviarComando(parametrosJson);
 
-            string retorno = InnerFaceHandler.EsperarRespostaAsync().Result;
+            string retorno = pendente.Result;
             RespostaExclusaoUsuario? resposta = JsonConvert.DeserializeObject<RespostaExclusaoUsuario>(retorno);
 
             if (resposta == null)
