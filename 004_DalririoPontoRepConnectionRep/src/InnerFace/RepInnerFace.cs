@@ -402,9 +402,7 @@ namespace Dalririo.Ponto.Rep.Connection.Rep.InnerFace
                 usuario.Foto
             ).ToJson();
 
-            var pendente = InnerFaceHandler.EsperarRespostaAsync();
-            InnerFaceHandler.ConexaoAtual.EnviarComando(parametrosJson);
-            RespostaEnvioFuncionario resposta = JsonConvert.DeserializeObject<RespostaEnvioFuncionario>(pendente.Result);
+            RespostaEnvioFuncionario resposta = JsonConvert.DeserializeObject<RespostaEnvioFuncionario>(EnviarFuncionario(parametrosJson));
             return resposta;
         }
 
@@ -428,10 +426,7 @@ namespace Dalririo.Ponto.Rep.Connection.Rep.InnerFace
 
             string parametrosJson = comando.ToJson();
 
-            var pendente = InnerFaceHandler.EsperarRespostaAsync();
-            InnerFaceHandler.ConexaoAtual.EnviarComando(parametrosJson);
-
-            string retorno = pendente.Result;
+            string retorno = EnviarFuncionario(parametrosJson);
             RespostaExclusaoUsuario? resposta = JsonConvert.DeserializeObject<RespostaExclusaoUsuario>(retorno);
 
             if (resposta == null)
