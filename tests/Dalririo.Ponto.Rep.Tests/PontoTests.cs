@@ -25,7 +25,8 @@ namespace Dalririo.Ponto.Rep.Tests
         [Fact]
         public void Versao_formatada_e_datas_numericas()
         {
-            Assert.Equal(2.103M, new ControleVersao { Versao = "2.10.3" }.VersaoFormatada);
+            Assert.Equal(17.02M, new ControleVersao { Versao = "17.02" }.VersaoFormatada);
+            Assert.True(new ControleVersao { Versao = "17.05.10" }.VersaoFormatada > new ControleVersao { Versao = "17.05.9" }.VersaoFormatada);
             Assert.Equal(new DateTime(2024, 3, 15), 20240315L.ToDateTime());
             Assert.Null(0L.ToDateTime());
             Assert.Null(20241340L.ToDateTime());
@@ -46,6 +47,7 @@ namespace Dalririo.Ponto.Rep.Tests
             Assert.NotEqual(primeira, outra);
             Assert.Equal(new FuncionarioFoto { Empresa = 1, Estabelecimento = 1, Matricula = 101, LocalFoto = "a.jpg" }, new FuncionarioFoto { Empresa = 1, Estabelecimento = 1, Matricula = 101, LocalFoto = "b.jpg" });
             Assert.NotEqual(new FuncionarioFoto { Empresa = 1, Estabelecimento = 1, Matricula = 101 }, new FuncionarioFoto { Empresa = 1, Estabelecimento = 1, Matricula = 102 });
+            Assert.NotEqual(new FuncionarioFoto { Empresa = 1, Estabelecimento = 2, Matricula = 101 }, new FuncionarioFoto { Empresa = 2, Estabelecimento = 1, Matricula = 101 });
         }
     }
 }

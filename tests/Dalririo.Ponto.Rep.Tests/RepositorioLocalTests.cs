@@ -141,7 +141,7 @@ namespace Dalririo.Ponto.Rep.Tests
             Banco.Relogio(5, "ControlId", "iDFace", "127.0.0.15", nsr: 77);
             Banco.Executar("INSERT INTO FOL261 (FFN_COD_EMP, FFN_COD_EST, FFN_COD_FUN, FFN_LOC_FOTO) VALUES (1, 1, 101, @p0)", "/fotos/101.jpg");
 
-            Assert.Equal(17.051M, (await new VersaoRepository().RetornarVersaoAtual()).VersaoAtual);
+            Assert.Equal(17.0501M, (await new VersaoRepository().RetornarVersaoAtual()).VersaoAtual);
             Assert.Equal(4321M, new LicencaRepository().RetornarNumeroSerie().NumeroSerie);
             var equipamento = new EquipamentoRepository().RetornarPorId(5);
             Assert.Equal(("iDFace", 77L, "1005"), (equipamento.Modelo, equipamento.Nsr, equipamento.NumeroSerie));

@@ -1,5 +1,6 @@
 using System;
 using System.Globalization;
+using System.Linq;
 
 namespace Dalririo.Ponto.Rep.Repository.Entities
 {
@@ -31,9 +32,10 @@ namespace Dalririo.Ponto.Rep.Repository.Entities
                 // and Remove throws.
                 int index = Versao.IndexOf('.');
 
-                // Later dots are removed so the version compares as one decimal, e.g. "2.10.3"
-                // becomes 2.103; invariant culture keeps the dot as separator.
-                return Decimal.Parse(Versao.Remove(index) + "." + Versao.Substring(index + 1).Replace(".", ""), CultureInfo.InvariantCulture);
+                // Each later part takes two digits so the version compares as one decimal, e.g.
+                // "2.10.3" becomes 2.1003 and "2.9.3" 2.0903; invariant culture keeps the dot as
+                // separator.
+                return Decimal.Parse(Versao.Remove(index) + "." + String.Concat(Versao.Substring(index + 1).Split('.').Select(parte => parte.PadLeft(2, '0'))), CultureInfo.InvariantCulture);
             }
         }
     }

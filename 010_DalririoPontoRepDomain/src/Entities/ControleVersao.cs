@@ -1,4 +1,5 @@
 using System.Globalization;
+using System.Linq;
 
 namespace Dalririo.Ponto.Rep.Domain.Entities
 {
@@ -8,15 +9,15 @@ namespace Dalririo.Ponto.Rep.Domain.Entities
         public decimal DataVersao { get; set; }   
 
         /// <summary>
-        /// Keeps the first dot and removes the later ones, so "1.2.3" becomes 1.23. Throws when
-        /// Versao has no dot.
+        /// Keeps the first dot and removes the later ones, each part after it taking two digits,
+        /// so "1.2.3" becomes 1.0203. Throws when Versao has no dot.
         /// </summary>
         public decimal VersaoFormatada
         {
             get
             {
                 var pontoEx = this.Versao.IndexOf('.');
-                var versaoFormatada = this.Versao.Remove(pontoEx) + "." + this.Versao.Substring(pontoEx + 1).Replace(".", "");
+                var versaoFormatada = this.Versao.Remove(pontoEx) + "." + string.Concat(this.Versao.Substring(pontoEx + 1).Split('.').Select(parte => parte.PadLeft(2, '0')));
                 return decimal.Parse(versaoFormatada, CultureInfo.InvariantCulture);
             }
         }

@@ -4,14 +4,17 @@ namespace Dalririo.Ponto.Domain.Core.Entities
 {
     public class Base<T>
     {
+        private object[] chaves;
+
         public override bool Equals(object obj)
         {
-            // Equality compares hash codes only, so two objects whose key hashes collide are
-            // treated as equal.
+            // GetHashCode records each side's keys, which are then compared one by one, so two
+            // objects whose key hashes collide are not taken as equal.
             if (obj is T)
             {
                 var param = (T)obj;
-                return ((object)this).GetHashCode() == param.GetHashCode();
+                return ((object)this).GetHashCode() == param.GetHashCode()
+                    && (chaves ?? new object[0]).SequenceEqual(((object)param as Base<T>)?.chaves ?? new object[0]);
             }
             return false;
         }
@@ -27,6 +30,7 @@ namespace Dalririo.Ponto.Domain.Core.Entities
         /// </summary>
         protected int GetHashCode(params object[] chaves)
         {
+            this.chaves = chaves;
             int hash = 17;
             return chaves.Aggregate(hash, (h, i) =>
              h ^ i.GetHashCode()

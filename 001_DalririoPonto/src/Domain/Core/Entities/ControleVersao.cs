@@ -1,5 +1,6 @@
 using System;
 using System.Globalization;
+using System.Linq;
 
 namespace Dalririo.Ponto.Domain.Core.Entities
 {
@@ -11,8 +12,8 @@ namespace Dalririo.Ponto.Domain.Core.Entities
         public decimal DataVersao { get; set; }
 
         /// <summary>
-        /// Treats everything after the first dot as fractional digits, e.g. "1.2.3" becomes 1.23,
-        /// so versions compare as decimals.
+        /// Treats everything after the first dot as fractional digits, two for each part, e.g.
+        /// "1.2.3" becomes 1.0203, so versions compare as decimals.
         /// </summary>
         public decimal VersaoFormatada
         {
@@ -22,7 +23,7 @@ namespace Dalririo.Ponto.Domain.Core.Entities
                 int indexOfPrimeiroPonto = this.Versao.IndexOf('.');
 
                 return decimal.Parse(this.Versao.Remove(indexOfPrimeiroPonto) + "." +
-                                     this.Versao.Substring(indexOfPrimeiroPonto + 1).Replace(".", ""),
+                                     string.Concat(this.Versao.Substring(indexOfPrimeiroPonto + 1).Split('.').Select(parte => parte.PadLeft(2, '0'))),
                                      CultureInfo.InvariantCulture);
             }
         }

@@ -140,7 +140,7 @@ namespace Dalririo.Ponto.Domain.Core.Entities
         }
 
         /// <summary>
-        /// Overrides the hash-only comparison in Base with an exact field comparison.
+        /// Overrides the key comparison in Base with an exact field comparison.
         /// </summary>
         public override bool Equals(object obj)
         {
