@@ -152,9 +152,9 @@ namespace Dalririo.Ponto.Rep.Connection.Rep
                 // The CPF is masked in the log, showing only its first three digits.
                 LogEventos.GravarLog("Conectando no relógio com IP: ", Ip, " porta: ", Porta, " senha: ", "******", (Autenticacao ? $" (CPF: {Cpf.Substring(0, 3)}.***.***-**)" : string.Empty));
                 var resultado = Metodos.Conectar();
-                // A port other than 443 is set on the SDK after the connect call, for any model
-                // containing "idclass".
-                if (Modelo.ToLower().Contains(_modeloAutenticacao) && Porta != 443)
+                // A configured port other than 443 is set on the SDK after the connect call, for
+                // any model containing "idclass".
+                if (Modelo.ToLower().Contains(_modeloAutenticacao) && Porta > 0 && Porta != 443)
                 {
                     Sdk.iDClass_ConfigurePort(Porta);
                 }

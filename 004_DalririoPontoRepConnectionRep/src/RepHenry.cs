@@ -106,18 +106,19 @@ namespace Dalririo.Ponto.Rep.Connection.Rep
         #region Métodos Públicos
 
         /// <summary>
-        /// Calls are serialized by the lock. The reply is split on '+' into at most 4 parts: the
-        /// third is the error code and the fourth is the data.
+        /// Calls, with the connection check and any reconnect, are serialized by the lock. The
+        /// reply is split on '+' into at most 4 parts: the third is the error code and the fourth
+        /// is the data.
         /// </summary>
         public (bool, string) EnviarComando(string comando, bool naoAutenticar = false, bool pularVerificacaoConectado = false)
         {
-            if (!pularVerificacaoConectado && !Conectado)
-            {
-                return (false, null);
-            }
-
             lock (_lockObject)
             {
+                if (!pularVerificacaoConectado && !Conectado)
+                {
+                    return (false, null);
+                }
+
                 // Each command is prefixed with a two-digit sequence index.
                 comando = $"{GetIndexMensagem()}+{comando}";
 
@@ -150,6 +151,8 @@ namespace Dalririo.Ponto.Rep.Connection.Rep
             catch (Exception ex)
             {
                 LogEventos.GravarLog(ex);
+                _cliente?.Close();
+                _cliente = null;
 
                 return false;
             }
@@ -226,7 +229,8 @@ namespace Dalririo.Ponto.Rep.Connection.Rep
 
         /// <summary>
         /// When authentication fails, connecting is retried once; the retry reuses the existing
-        /// socket if it is still connected. The port defaults to 3000.
+        /// socket if it is still connected. A socket that lost its connection can't connect again,
+        /// so it is closed and a new one made. The port defaults to 3000.
         /// </summary>
         private bool ConectarColetor(bool tentandoNovamente = false)
         {
@@ -236,8 +240,9 @@ namespace Dalririo.Ponto.Rep.Connection.Rep
 
                 LogEventos.GravarLog("Conectando ao relógio");
 
-                if (_cliente == null)
+                if (_cliente == null || !IsSocketConnected(_cliente))
                 {
+                    _cliente?.Close();
                     _cliente = new Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp);
                 }
                 if (!IsSocketConnected(_cliente))
@@ -391,8 +396,9 @@ namespace Dalririo.Ponto.Rep.Connection.Rep
         }
 
         /// <summary>
-        /// Waits up to about 30 seconds, polling once per second, then reads only what has already
-        /// arrived. An empty result is returned unstripped.
+        /// Waits up to about 30 seconds, polling once per second, then reads until the whole frame
+        /// is in: its length (bytes 1 and 2) plus the 5 framing bytes, waiting up to 30 seconds
+        /// for each further chunk. An empty result is returned unstripped.
         /// </summary>
         public byte[] RetornarResposta()
         {
@@ -405,7 +411,9 @@ namespace Dalririo.Ponto.Rep.Connection.Rep
                 retry++;
             }
 
-            while (_cliente.Available > 0)
+            bool incompleto() => listaBytes.Count > 0 && (listaBytes.Count < 3 || listaBytes.Count < listaBytes[1] + (listaBytes[2] << 8) + 5);
+
+            while (_cliente.Available > 0 || incompleto() && _cliente.Poll(30000000, SelectMode.SelectRead) && _cliente.Available > 0)
             {
                 var x = _cliente.Receive(_buffer);
 

@@ -184,9 +184,9 @@ namespace Dalririo.Ponto.Rep.Connection.Rep
         {
             _conectado = false;
 
-            // Requires Cpf to have at least three characters whenever Autenticacao is true. Only
-            // the first three digits reach the log, and the rest is masked.
-            LogEventos.GravarLog("Conectando no relógio com IP: ", Ip, " porta: ", Porta, " senha: ", "******", Autenticacao ? " (CPF: " + Cpf.Substring(0, 3) + ".***.***-**)" : string.Empty);
+            // Only the first three digits of the CPF reach the log, and the rest is masked. A
+            // missing CPF leaves them blank, and the connector below then fails the connection.
+            LogEventos.GravarLog("Conectando no relógio com IP: ", Ip, " porta: ", Porta, " senha: ", "******", Autenticacao ? " (CPF: " + Cpf?.Substring(0, 3) + ".***.***-**)" : string.Empty);
 
             // If Metodos or its Conectar delegate gives null, retorno is null and the attempt is
             // logged as invalid parameters. The plus connectors return null when Cpf is null.
@@ -293,10 +293,11 @@ namespace Dalririo.Ponto.Rep.Connection.Rep
                 var atualizarFuncionario = false;
                 foreach (var funcionario in funcionariosRep)
                 {
-                    // CompararCadastro returns true when the records differ, not when they match.
-                    if (funcionario.CompararCadastro(funcionarioDsk))
+                    // CompararCadastro returns true when the records differ, not when they match. An
+                    // identical record on the clock leaves the employee out of the list.
+                    if (!funcionario.CompararCadastro(funcionarioDsk))
                     {
-                        atualizarFuncionario = false;
+                        atualizarFuncionario = true;
                         break;
                     }
                 }
@@ -679,11 +680,13 @@ namespace Dalririo.Ponto.Rep.Connection.Rep
                 }
 
                 LogEventos.GravarLog("Enviando lista");
-                // Unlike the plus path, this send has no retry loop. On failure the per-item
-                // StatusEnvio values are left as they were set above.
+                // Unlike the plus path, this send has no retry loop. On failure every inclusion is
+                // marked ERRO, as the device accepted none of the list.
                 retorno = SdkPlusv5.EnviarListaIndividualFuncionarios();
                 if (retorno != 0)
                 {
+                    foreach (var funcionario in funcionarios.Where(x => x.Tipo == 'I'))
+                        funcionario.StatusEnvio = StatusEnvioRep.ERRO;
                     LogEventos.GravarLog("Ocorreu um erro ao enviar a lista de funcionários. Retorno SDK: ", (InnerRepPlus_V5.ResultadoComunicacaoEnum)retorno);
                     return false;
                 }
@@ -709,11 +712,12 @@ namespace Dalririo.Ponto.Rep.Connection.Rep
                         else funcionario.StatusEnvio = StatusEnvioRep.SUCESSO;
                     }
 
-                    // This send has no retry and no bulk ERRO marking. Per-item statuses stay as
-                    // set in the loop.
+                    // This send has no retry. On failure every exclusion is marked ERRO.
                     retorno = SdkPlusv5.EnviarListaExclusaoFuncionarios();
                     if (retorno != 0)
                     {
+                        foreach (var funcionario in funcionarios.Where(x => x.Tipo == 'E'))
+                            funcionario.StatusEnvio = StatusEnvioRep.ERRO;
                         LogEventos.GravarLog("Ocorreu um erro ao excluir a lista de funcionários. ", (InnerRepPlus_V5.ResultadoComunicacaoEnum)retorno);
                         return false;
                     }

@@ -1,7 +1,8 @@
 // Stand-in for a Henry clock, which can't be had here: a TCP server that speaks the clock's frames
 // (STX, length, payload, XOR check, ETX) and answers "index+cmd+error+data" from the simulated
 // clock's data file. Started with credentials it plays a Hexa (RSA handshake RA/EA, then AES-CBC
-// frames with a random IV each); without them, a Prisma (plain frames).
+// frames with a random IV each); without them, a Prisma (plain frames). As over a slow link, a frame
+// of more than 128 bytes goes out in two chunks, 1.2 s apart.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -10,6 +11,7 @@ using System.Net;
 using System.Net.Sockets;
 using System.Security.Cryptography;
 using System.Text;
+using System.Threading;
 using System.Threading.Tasks;
 using SdkRelogios;
 
@@ -23,6 +25,7 @@ namespace RelogioHenry
         private readonly string _senha;
         private readonly RSACryptoServiceProvider _rsa = new RSACryptoServiceProvider(1024);
         private TcpListener _ouvinte;
+        private readonly List<TcpClient> _clientes = new List<TcpClient>();
 
         public ServidorHenry(string arquivo, string usuario = null, string senha = null)
         {
@@ -36,18 +39,27 @@ namespace RelogioHenry
         public void Iniciar(int porta)
         {
             _ouvinte = new TcpListener(IPAddress.Loopback, porta);
+            _ouvinte.Server.SetSocketOption(SocketOptionLevel.Socket, SocketOptionName.ReuseAddress, true);
             _ouvinte.Start();
             Task.Run(async () =>
             {
                 while (true)
                 {
                     var cliente = await _ouvinte.AcceptTcpClientAsync();
+                    _clientes.Add(cliente);
                     _ = Task.Run(() => Atender(cliente));
                 }
             });
         }
 
-        public void Parar() => _ouvinte.Stop();
+        /// <summary>
+        /// Turns the clock off: it stops listening and drops its connections.
+        /// </summary>
+        public void Parar()
+        {
+            _ouvinte.Stop();
+            _clientes.ForEach(c => c.Close());
+        }
 
         private void Atender(TcpClient cliente)
         {
@@ -81,7 +93,13 @@ namespace RelogioHenry
                     else
                         carga = Codificacao.GetBytes(resposta);
                     var saida = Quadro(carga);
-                    fluxo.Write(saida, 0, saida.Length);
+                    var primeiro = saida.Length > 128 ? saida.Length / 2 : saida.Length;
+                    fluxo.Write(saida, 0, primeiro);
+                    if (primeiro < saida.Length)
+                    {
+                        Thread.Sleep(1200);
+                        fluxo.Write(saida, primeiro, saida.Length - primeiro);
+                    }
                 }
             }
         }

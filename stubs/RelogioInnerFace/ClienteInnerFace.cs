@@ -2,8 +2,9 @@
 // connecting to the service's ws://<host>:<porta>/pub/chat, registers with "reg" and answers
 // setuserinfo, deleteuser, getuserlist and getalllog (pages of tamanhoPagina, count/from/to) from
 // the simulated clock's data file: users keyed by Id (enrollid), images in Imagens, punch records
-// whose Pis holds the enrollid.
-// Run: mono RelogioInnerFace.exe ws://127.0.0.1:<porta>/pub/chat <arquivo.json> [tamanhoPagina]
+// whose Pis holds the enrollid. With aovivo, a punch comes in while the service talks to it: before
+// each answer the clock pushes its last punch with a sendlog command.
+// Run: mono RelogioInnerFace.exe ws://127.0.0.1:<porta>/pub/chat <arquivo.json> [tamanhoPagina] [aovivo]
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -20,16 +21,18 @@ namespace RelogioInnerFace
         private readonly string _url;
         private readonly string _arquivo;
         private readonly int _tamanhoPagina;
+        private readonly bool _aoVivo;
         private WebSocket _socket;
         private volatile bool _ativo;
         private List<JObject> _pendentes = new List<JObject>();
         private int _inicio;
 
-        public ClienteInnerFace(string url, string arquivo, int tamanhoPagina = 100)
+        public ClienteInnerFace(string url, string arquivo, int tamanhoPagina = 100, bool aoVivo = false)
         {
             _url = url;
             _arquivo = arquivo;
             _tamanhoPagina = tamanhoPagina;
+            _aoVivo = aoVivo;
         }
 
         public void Iniciar()
@@ -94,15 +97,19 @@ namespace RelogioInnerFace
                     var de = Data(json["from"]) ?? DateTime.MinValue;
                     var ate = Data(json["to"])?.AddDays(1) ?? DateTime.MaxValue;
                     Pagina(resposta, (bool)json["stn"], () => relogio.Registros.Where(r => r.DataHora >= de && r.DataHora < ate).OrderBy(r => r.DataHora)
-                        .Select(r => new JObject { ["enrollid"] = long.Parse(r.Pis), ["time"] = r.DataHora.ToString("yyyy-MM-dd HH:mm:ss"), ["mode"] = 8, ["inout"] = 0, ["event"] = 0 }));
+                        .Select(Registro));
                     break;
                 default:
                     resposta["result"] = false;
                     break;
             }
             relogio.Gravar();
+            if (_aoVivo)
+                socket.Send(new JObject { ["cmd"] = "sendlog", ["sn"] = relogio.NumeroSerie, ["count"] = 1, ["record"] = new JArray(relogio.Registros.Skip(relogio.Registros.Count - 1).Select(Registro)) }.ToString());
             socket.Send(resposta.ToString());
         }
+
+        private static JObject Registro(RegistroRelogio r) => new JObject { ["enrollid"] = long.Parse(r.Pis), ["time"] = r.DataHora.ToString("yyyy-MM-dd HH:mm:ss"), ["mode"] = 8, ["inout"] = 0, ["event"] = 0 };
 
         /// <summary>
         /// stn starts the list over; each call answers the next page of it.
@@ -126,7 +133,7 @@ namespace RelogioInnerFace
 
         public static void Main(string[] args)
         {
-            new ClienteInnerFace(args[0], args[1], args.Length > 2 ? int.Parse(args[2]) : 100).Iniciar();
+            new ClienteInnerFace(args[0], args[1], args.Length > 2 ? int.Parse(args[2]) : 100, args.Length > 3 && args[3] == "aovivo").Iniciar();
             Console.WriteLine($"Relógio InnerFace conectando a {args[0]}");
             Thread.Sleep(Timeout.Infinite);
         }

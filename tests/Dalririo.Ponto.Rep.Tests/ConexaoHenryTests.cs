@@ -49,12 +49,19 @@ namespace Dalririo.Ponto.Rep.Tests
         [Fact]
         public void Hexa_autentica_e_envia_comando_encriptado()
         {
-            var conexao = GerenciamentoConexao.RetornaConexao(Iniciar("Hexa", "admin", "1234"));
+            var configuracao = Iniciar("Hexa", "admin", "1234");
+            var conexao = GerenciamentoConexao.RetornaConexao(configuracao);
 
             Assert.True(conexao.ConectarRep());
             Assert.Equal(StatusEnvioRep.Enviado, conexao.AtualizarRelogio(null));
             Assert.NotNull(Relogios.Ler(Arquivo).DataHora);
             Assert.Equal(new long[] { 999 }, conexao.RetornarFuncionarios().Select(f => f.Pis));
+
+            // The clock restarts and drops the connection: the next command connects again.
+            _servidor.Parar();
+            _servidor = new ServidorHenry(Path.Combine(Relogios.Pasta, Arquivo + ".json"), "admin", "1234");
+            _servidor.Iniciar(configuracao.Conexao.Porta);
+            Assert.Equal(StatusEnvioRep.Enviado, conexao.AtualizarRelogio(null));
             Assert.True(conexao.FinalizarConexao());
         }
 

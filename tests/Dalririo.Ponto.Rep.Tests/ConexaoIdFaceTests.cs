@@ -17,7 +17,7 @@ namespace Dalririo.Ponto.Rep.Tests
     /// </summary>
     public class ConexaoIdFaceTests : IDisposable
     {
-        private readonly ServidorIdFace _servidor;
+        private ServidorIdFace _servidor;
         private readonly int _porta = Servico.PortaLivre();
 
         public ConexaoIdFaceTests()
@@ -69,6 +69,7 @@ namespace Dalririo.Ponto.Rep.Tests
 
             var excluidos = conexao.SincronizarFuncionarios(new List<Funcionario> { new Funcionario { Nome = "ANTIGO", Pis = 999, Tipo = 'E' } }, configuracao);
             Assert.True(excluidos[0].Enviado);
+            Assert.Equal(new[] { "id" }, new Connection.Rep.iDFace.Envio.Usuario().AdicionarOrdenacao(p => p.Id).Order);
             Assert.Equal(new long[] { 111 }, conexao.RetornarFuncionarios().Select(f => f.Pis));
         }
 
@@ -78,6 +79,10 @@ namespace Dalririo.Ponto.Rep.Tests
             var configuracao = Configuracao();
             var conexao = GerenciamentoConexao.RetornaConexao(configuracao);
             conexao.ConectarRep();
+            // The clock restarts and no longer knows the session: the next call logs in again.
+            _servidor.Parar();
+            _servidor = new ServidorIdFace(_porta, Path.Combine(Relogios.Pasta, "idface.json"), "admin", "admin");
+            _servidor.Iniciar();
 
             var (marcacoes, proximo) = conexao.ColetarMarcacoes(2, configuracao);
 

@@ -12,7 +12,8 @@ using Xunit;
 namespace Dalririo.Ponto.Rep.Tests
 {
     /// <summary>
-    /// TopData InnerFace clocks through RetornaConexao: the stand-in clock connects to the service.
+    /// TopData InnerFace clocks through RetornaConexao: the stand-in clock connects to the service
+    /// and pushes a punch before each answer.
     /// </summary>
     public class ConexaoInnerFaceTests : IDisposable
     {
@@ -27,7 +28,7 @@ namespace Dalririo.Ponto.Rep.Tests
                 Usuarios = { new UsuarioRelogio { Id = 999, Pis = "999", Nome = "ANTIGO" } },
                 Registros = Enumerable.Range(0, 5).Select(i => Relogios.Registro(0, i % 2 == 0 ? "111" : "222", 8 + i)).ToList()
             });
-            _relogio = new ClienteInnerFace($"ws://127.0.0.1:{_porta}/pub/chat", Path.Combine(Relogios.Pasta, "innerface.json"), 2);
+            _relogio = new ClienteInnerFace($"ws://127.0.0.1:{_porta}/pub/chat", Path.Combine(Relogios.Pasta, "innerface.json"), 2, aoVivo: true);
             _relogio.Iniciar();
         }
 

@@ -48,6 +48,7 @@ namespace Dalririo.Ponto.Rep.Tests
         public void Plus_sem_cpf_ou_com_senha_errada_nao_conecta()
         {
             Assert.False(GerenciamentoConexao.RetornaConexao(Configuracao("InnerRepPlus", cpf: 0)).ConectarRep());
+            Assert.Equal(StatusEnvioRep.Falha, GerenciamentoConexao.RetornaConexao(Configuracao("InnerRepPlus", cpf: 0)).AtualizarRelogio(null));
             Assert.False(GerenciamentoConexao.RetornaConexao(Configuracao("InnerRepPlus", senha: "9")).ConectarRep());
             Assert.True(GerenciamentoConexao.RetornaConexao(Configuracao("InnerRepPlus")).ConectarRep());
         }
@@ -75,6 +76,17 @@ namespace Dalririo.Ponto.Rep.Tests
             comExclusao.ConectarRep();
             comExclusao.SincronizarFuncionarios(Funcionarios(), null);
             Assert.Equal(new[] { "111" }, Relogios.Ler(Ip).Usuarios.Select(u => u.Pis));
+        }
+
+        [Fact]
+        public void V5_com_a_lista_recusada_marca_as_inclusoes_com_erro()
+        {
+            var conexao = GerenciamentoConexao.RetornaConexao(Configuracao("InnerRepPlusV5"));
+            Assert.True(conexao.ConectarRep());
+
+            System.IO.File.Delete(System.IO.Path.Combine(Relogios.Pasta, Ip + ".json"));
+
+            Assert.Equal(StatusEnvioRep.ERRO, conexao.SincronizarFuncionarios(Funcionarios(), null)[0].StatusEnvio);
         }
 
         [Fact]

@@ -38,7 +38,11 @@ namespace Dalririo.Ponto.Rep.Connection.Rep.InnerFace
         protected override void OnClose(CloseEventArgs e)
         {
             if (ConexaoAtual == this)
+            {
                 ConexaoAtual = null;
+                // Quem espera uma resposta desta conexão não a receberá mais
+                Interlocked.Exchange(ref respostaTcs, null)?.TrySetCanceled();
+            }
         }
 
         protected override void OnError(ErrorEventArgs e)
@@ -76,8 +80,10 @@ namespace Dalririo.Ponto.Rep.Connection.Rep.InnerFace
                 else if (!string.IsNullOrWhiteSpace(ret))
                     HandleRet(ret!, json);
 
-                // Dispara a resposta para quem estiver esperando no channel
-                TrySetResposta(e.Data);
+                // Dispara a resposta para quem estiver esperando no channel; um comando enviado
+                // pelo equipamento por conta própria não é resposta
+                if (string.IsNullOrWhiteSpace(cmd))
+                    TrySetResposta(e.Data);
             }
             catch (Exception ex)
             {

@@ -118,7 +118,7 @@ namespace Dalririo.Ponto.Rep.Connection.Rep.InnerFace
 
 
                     tentativa++;
-                    await Task.Delay(500, cts.Token);
+                    await Task.Delay(500);
                 }
 
                 return false;

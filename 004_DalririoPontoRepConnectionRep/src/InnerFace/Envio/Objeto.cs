@@ -91,13 +91,13 @@ namespace Dalririo.Ponto.Rep.Connection.Rep.InnerFace.Envio
         /// <summary>
         /// Reads the first constructor argument of the first attribute on the selected property,
         /// which is the JsonProperty name. For example, p =&gt; p.Nome with [JsonProperty("name")]
-        /// gives ["name"]. The selector must be a plain property access that is not boxed. A
-        /// value-type property is wrapped in a Convert node, so Body is not a MemberExpression and
-        /// this throws NullReferenceException. Returns null when the property has no attribute.
+        /// gives ["name"]. The selector must be a plain property access. A value-type property is
+        /// wrapped in a Convert node, whose operand is the property. Returns null when the property
+        /// has no attribute.
         /// </summary>
         private string[] AdicionarCampo(Expression<Func<Parametro, object>> campo)
         {
-            var attributes = campo.Body as MemberExpression;
+            var attributes = (campo.Body is UnaryExpression conversao ? conversao.Operand : campo.Body) as MemberExpression;
             IEnumerable<CustomAttributeData> customAttributes =
                 (attributes.Member as System.Reflection.PropertyInfo).CustomAttributes;
             foreach (CustomAttributeData attribute in customAttributes)

@@ -81,12 +81,12 @@ namespace Dalririo.Ponto.Rep.Connection.Rep.iDFace.Envio
 
         /// <summary>
         /// Uses the first constructor argument of the first attribute on the selected property as
-        /// the JSON field name. A value-type property is boxed in a Convert node, so Body is not a
-        /// MemberExpression and this throws. Returns null when the property has no attribute.
+        /// the JSON field name. A value-type property is boxed in a Convert node, whose operand is
+        /// the property. Returns null when the property has no attribute.
         /// </summary>
         private string[] AdicionarCampo(Expression<Func<Parametro, object>> campo)
         {
-            var attributes = campo.Body as MemberExpression;
+            var attributes = (campo.Body is UnaryExpression conversao ? conversao.Operand : campo.Body) as MemberExpression;
             IEnumerable<CustomAttributeData> customAttributes =
                 (attributes.Member as System.Reflection.PropertyInfo).CustomAttributes;
             foreach (CustomAttributeData attribute in customAttributes)
