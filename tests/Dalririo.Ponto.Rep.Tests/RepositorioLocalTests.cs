@@ -70,22 +70,27 @@ namespace Dalririo.Ponto.Rep.Tests
         {
             var hoje = int.Parse(DateTime.Today.ToString("yyyyMMdd"));
             var ontem = int.Parse(DateTime.Today.AddDays(-1).ToString("yyyyMMdd"));
+            var amanha = int.Parse(DateTime.Today.AddDays(1).ToString("yyyyMMdd"));
             Banco.Relogio(1, "TopData", "InnerRepPlus", "127.0.0.11");
             Banco.Funcionario(101, "ATIVO", 111, 0, 20200101, coletores: "01");
             Banco.Funcionario(102, "JA ENVIADO", 222, 0, 20200101, coletores: "01", dataEnviado: 20240101);
             Banco.Funcionario(103, "DEMITIDO ONTEM", 333, 0, 20200101, ontem, coletores: "01");
             Banco.Funcionario(104, "DEMITIDO HOJE", 444, 0, 20200101, hoje, coletores: "01");
             Banco.Funcionario(105, "OUTRO RELOGIO", 555, 0, 20200101, coletores: "02");
+            Banco.Funcionario(106, "DOIS RELOGIOS", 666, 0, 20200101, coletores: "01;02;");
+            Banco.Funcionario(107, "DEMITIDO AMANHA", 777, 0, 20200101, amanha, coletores: "01");
             var repositorio = FuncionarioRepository.Instancia;
 
             var funcionarios = await repositorio.RetornarFuncionariosParaEnvio(1);
 
-            Assert.Equal(new long[] { 101, 104 }, funcionarios.Select(f => f.Matricula).OrderBy(m => m));
+            Assert.Equal(new long[] { 101, 104, 106, 107 }, funcionarios.Select(f => f.Matricula).OrderBy(m => m));
             Assert.Equal(new DateTime(2020, 1, 1), funcionarios[0].DataAdmissao);
             funcionarios.Single(f => f.Matricula == 101).StatusEnvio = StatusEnvioRep.Enviado;
             funcionarios.Single(f => f.Matricula == 104).StatusEnvio = StatusEnvioRep.Falha;
+            funcionarios.Single(f => f.Matricula == 106).StatusEnvio = StatusEnvioRep.Enviado;
             await repositorio.SalvarFuncionariosEnviados(funcionarios, 1);
             Assert.Equal((decimal)hoje, Banco.Valor("SELECT ARF_DT_ENV FROM APOREP WHERE ARF_COD_FUN = @p0", 101));
+            Assert.Equal((decimal)hoje, Banco.Valor("SELECT ARF_DT_ENV FROM APOREP WHERE ARF_COD_FUN = @p0", 106));
             Assert.Equal(0M, Banco.Valor("SELECT ARF_DT_ENV FROM APOREP WHERE ARF_COD_FUN = @p0", 104));
         }
 
@@ -121,6 +126,19 @@ namespace Dalririo.Ponto.Rep.Tests
         }
 
         [Fact]
+        public async Task Innerface_numera_marcacoes_de_funcionario_de_outra_empresa_pelo_relogio()
+        {
+            Banco.Funcionario(101, "ANA", 12011223344, 0, 20200101, empresa: 2);
+            var repositorio = new MarcacaoRepository(new LogService(new LogRepository(), new ConfiguracaoConexaoRepository()));
+            Marcacao Batida(int hora) => new Marcacao { Funcionario = 12011223344, DataHoraBatida = new DateTime(2026, 12, 1, hora, 0, 0) };
+
+            await repositorio.SalvarMarcacoes(new List<Marcacao> { Batida(8), Batida(12) }, Configuracao(modelo: "InnerFace"));
+
+            Assert.Equal(2, repositorio.UltimasInseridas);
+            Assert.Equal(2L, (await repositorio.BuscarUltimaMarcacaoDoColetorAsync(1)).Nsr);
+        }
+
+        [Fact]
         public async Task Log_e_status_do_relogio_um_status_por_tipo()
         {
             await new LogRepository().Salvar(7, "Conectando");
@@ -145,6 +163,8 @@ namespace Dalririo.Ponto.Rep.Tests
             Assert.Equal(4321M, new LicencaRepository().RetornarNumeroSerie().NumeroSerie);
             var equipamento = new EquipamentoRepository().RetornarPorId(5);
             Assert.Equal(("iDFace", 77L, "1005"), (equipamento.Modelo, equipamento.Nsr, equipamento.NumeroSerie));
+            Assert.Null(new EquipamentoRepository().RetornarPorId(6));
+            Assert.Null(new EquipamentoRepository().RetornarPorNumeroFabricacao("9999"));
             Assert.Equal("/fotos/101.jpg", new FuncionarioFotoRepository().RetornarFotoFuncionario(1, 1, 101).Single().CaminhoFoto);
             Assert.Empty(new FuncionarioFotoRepository().RetornarFotoFuncionario(1, 1, 102));
         }

@@ -26,8 +26,9 @@ namespace Dalririo.Ponto.Rep.Repository.Entities
 
         public Decimal _dataAdmissao
         {
-            get => DateToDecimal(this.DataAdmissao);
-            // DataAdmissao is not nullable, so a stored 0 becomes DateTime.MinValue.
+            // DataAdmissao is not nullable, so a stored 0 becomes DateTime.MinValue, which is
+            // written back as 0.
+            get => DateToDecimal(this.DataAdmissao == DateTime.MinValue ? (DateTime?)null : this.DataAdmissao);
             set => this.DataAdmissao = DecimalToDate(value).GetValueOrDefault();
         }
 
@@ -111,10 +112,13 @@ namespace Dalririo.Ponto.Rep.Repository.Entities
         {
             List<Int64> retCol = new List<Int64>();
 
-            // Semicolons are removed, not split on, so "01;02;" parses as the single number 102;
-            // an unparseable string adds 0. A null argument throws.
-            Int64.TryParse(coletores.Replace(";", String.Empty), out Int64 iRetCol);
-            retCol.Add(iRetCol);
+            // Split on semicolons, so "01;02;" gives {1, 2}; an unparseable code adds 0 and a null
+            // argument gives an empty list.
+            foreach (String coletor in (coletores ?? String.Empty).Split(new[] { ';' }, StringSplitOptions.RemoveEmptyEntries))
+            {
+                Int64.TryParse(coletor, out Int64 iRetCol);
+                retCol.Add(iRetCol);
+            }
 
             return retCol;
         }

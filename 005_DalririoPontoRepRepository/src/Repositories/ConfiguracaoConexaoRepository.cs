@@ -114,6 +114,7 @@ namespace Dalririo.Ponto.Rep.Repository.Repositories
                     Add<ConfiguracaoRelogio>(c => c.TipoRep == 'C')
                     .Add(Restrictions.On<ConfiguracaoRelogio>(c => c.Modelo).IsIn(modelosHabilitados)))
                     .Where(c => c.Ip != "" && c.Codigo > idAnterior)
+                    .OrderBy(c => c.Codigo).Asc
                     .Take(1).SingleOrDefault();
                 if (conf == null)
                     return null;
@@ -132,8 +133,8 @@ namespace Dalririo.Ponto.Rep.Repository.Repositories
                 // save.
                 while ((conf = RetornarProximo(idAnterior).Result) != null)
                 {
-                    // Codigo becomes the cursor for the next lookup. This works as a forward walk
-                    // only if each returned Codigo is the lowest one above the previous value.
+                    // Codigo becomes the cursor for the next lookup; each returned Codigo is the
+                    // lowest one above the previous value, so the walk goes forward.
                     idAnterior = conf.Codigo;
                     // The waiting status is set on the returned object only. Salvar persists Nsr,
                     // not this status.

@@ -35,8 +35,7 @@ namespace Dalririo.Ponto.Rep.Repository.Repositories
         }
 
         /// <summary>
-        /// SingleOrDefault throws if more than one row matches; a missing row leaves equipamento
-        /// null and the mapping below throws.
+        /// SingleOrDefault throws if more than one row matches; a missing row gives null.
         /// </summary>
         public Domain.Entities.Equipamento RetornarPorId(int id)
         {
@@ -45,6 +44,8 @@ namespace Dalririo.Ponto.Rep.Repository.Repositories
                 var equipamento = session.QueryOver<Entities.Equipamento>()
                                          .Where(e => e.Codigo == id)
                                          .SingleOrDefault();
+                if (equipamento == null)
+                    return null;
 
                 return new Domain.Entities.Equipamento
                 {
@@ -64,7 +65,7 @@ namespace Dalririo.Ponto.Rep.Repository.Repositories
 
         /// <summary>
         /// Same contract as RetornarPorId, but matched on NumeroSerie; duplicate serial numbers
-        /// throw and an unknown one ends in NullReferenceException.
+        /// throw and an unknown one gives null.
         /// </summary>
         public Domain.Entities.Equipamento RetornarPorNumeroFabricacao(string numeroFabricacao)
         {
@@ -73,6 +74,8 @@ namespace Dalririo.Ponto.Rep.Repository.Repositories
                 var equipamento = session.QueryOver<Entities.Equipamento>()
                                          .Where(e => e.NumeroSerie == numeroFabricacao.ToString())
                                          .SingleOrDefault();
+                if (equipamento == null)
+                    return null;
 
                 return new Domain.Entities.Equipamento
                 {

@@ -149,8 +149,7 @@ namespace Dalririo.Ponto.Rep.Repository.Repositories
         private System.Threading.Tasks.Task<FuncionarioRelogio> RetornarFuncionarioRelogio(Domain.Entities.Funcionario funcionario, long coletorId)
         {
             // The collector id is padded to at least two digits, so 5 becomes "05" and 123 stays
-            // "123". It must equal the Coletores column exactly, unlike the substring match used
-            // when choosing employees to send.
+            // "123". It must equal one of the codes in the Coletores column, such as "01;05;".
             var coletor = coletorId.ToString("00");
 
             using (var session = ConexaoNHibernate.OpenSession(false))
@@ -159,9 +158,9 @@ namespace Dalririo.Ponto.Rep.Repository.Repositories
                     .Where(f => f.Empresa == (decimal)funcionario.Empresa)
                     .And(f => f.Estabelecimento == (decimal)funcionario.Filial)
                     .And(f => f.Matricula == (decimal)funcionario.Matricula)
-                    .And(f => f.Coletores == coletor)
                     .And(f => f.Tipo == funcionario.Tipo)
-                    .SingleOrDefault());
+                    .List()
+                    .SingleOrDefault(f => f.Coletores.Split(';').Contains(coletor)));
             }
         }
 
@@ -177,13 +176,13 @@ namespace Dalririo.Ponto.Rep.Repository.Repositories
 
                 // Clock rows are chosen by a case-insensitive substring match of the device code
                 // inside Coletores. The EXISTS subquery keeps only employees whose leaving date is
-                // 0 (still employed) or today's date as yyyyMMdd digits. So someone leaving today
-                // is still sent.
+                // 0 (still employed) or today's date or later as yyyyMMdd digits. So someone
+                // leaving today is still sent.
                 var listFuncionariosSub0
                     = session.QueryOver<FuncionarioRelogio>(() => funcionarioRelogio)
                         .WhereRestrictionOn(f => f.Coletores).IsInsensitiveLike(equipamento.Codigo.ToString(), MatchMode.Anywhere).WithSubquery
                 .WhereExists(QueryOver.Of<Funcionario>().Where(f => f.Empresa == funcionarioRelogio.Empresa && f.Estabelecimento == funcionarioRelogio.Estabelecimento && f.Matricula == funcionarioRelogio.Matricula).
-                    Where(f => f.DataDemissao == decimal.Parse(DateTime.Now.ToString("yyyyMMdd")) || f.DataDemissao == 0)
+                    Where(f => f.DataDemissao >= decimal.Parse(DateTime.Now.ToString("yyyyMMdd")) || f.DataDemissao == 0)
                     .Select(f => f.Pis))
                     .SelectList(list => list
                        .Select(f => f.Id).WithAlias(() => funcionario.Id)

@@ -130,10 +130,11 @@ namespace Dalririo.Ponto.Rep.Repository.Repositories
             catch (Exception ex)
             {
                 await _logService.Salvar($"{ex}" + $" Ocorreu um erro ao salvar {nameof(Entities.Marcacao)}", configuracao, true);
+                // A punch that was not saved is not counted as inserted.
+                return false;
             }
 
-            // Only the duplicate checks return false. A caught exception is logged and still
-            // returns true, so the caller counts that punch as inserted.
+            // The duplicate checks and a caught exception return false.
             return await Task.FromResult(true);
         }
 
@@ -184,8 +185,8 @@ namespace Dalririo.Ponto.Rep.Repository.Repositories
         }
         /// <summary>
         /// Takes the next NSR for the clock, saves it as the stored value, and returns it together
-        /// with the connection's serial number. The counter row is keyed by the clock's company,
-        /// while the saved row uses empresaId, and these two may differ.
+        /// with the connection's serial number. The counter row is read and written under the
+        /// clock's company, whatever the punch's company empresaId is.
         /// </summary>
         private async Task<(long, long)> GerarNSR(ConfiguracaoConexao conexao, long empresaId)
         {
@@ -194,7 +195,7 @@ namespace Dalririo.Ponto.Rep.Repository.Repositories
             Adicionar(new Domain.Entities.EstabelecimentoRep
             {
                 CodigoRep = conexao.Codigo,
-                EmpresaId = empresaId,
+                EmpresaId = conexao.Relogio.Empresa,
                 Nsr = nsr
             }, temValor);
 
