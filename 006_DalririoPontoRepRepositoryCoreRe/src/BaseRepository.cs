@@ -221,11 +221,11 @@ namespace Dalririo.Ponto.Rep.Repository.Core.Repositories
         /// <summary>
         /// Busca na API a marcação do coletor pelo NSR.
         /// </summary>
-        public Task<Domain.Entities.Marcacao> BuscarPorNsrAsync(long coletorId, long nsr)
+        public async Task<Domain.Entities.Marcacao> BuscarPorNsrAsync(long coletorId, long nsr)
         {
             try
             {
-                return GetAsync<Domain.Entities.Marcacao>($"api/Marcacao/coletor/{coletorId}/nsr/{nsr}");
+                return await GetAsync<Domain.Entities.Marcacao>($"api/Marcacao/coletor/{coletorId}/nsr/{nsr}");
             }
             catch (HttpRequestException)
             {
