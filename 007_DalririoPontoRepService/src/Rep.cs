@@ -165,6 +165,8 @@ namespace Dalririo.Ponto.Rep.Service
                 try
                 {
                     var httpClient = new HttpClient();
+                    // The same bearer token that the reconnection attempts send.
+                    httpClient.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", tokenCloud);
 
                     var response = httpClient.GetAsync(Repository.Core.Repositories.BaseRepository.UrlNuvem + "/tlb").Result;
 
@@ -299,7 +301,7 @@ namespace Dalririo.Ponto.Rep.Service
                     // An IP listed twice runs its clock twice in the same cycle.
                     foreach (var itemListaIp in listaIp)
                     {
-                        if (itemListaIp == ip)
+                        if (itemListaIp.Trim() == ip)
                         {
                             await ExecutarRotinasAsync(item);
                         }
@@ -480,6 +482,9 @@ namespace Dalririo.Ponto.Rep.Service
             // AutoReset keeps the timer firing every 5 minutes until a successful response stops
             // it.
             var timerRetry = new System.Timers.Timer(5 * 60 * 1000);
+            // One client serves every attempt of this timer, and the repositories keep it once
+            // one succeeds.
+            var client = new System.Net.Http.HttpClient();
             timerRetry.Elapsed += async (sender, args) =>
             {
                 try
@@ -488,7 +493,6 @@ namespace Dalririo.Ponto.Rep.Service
                     // With no token each tick does nothing and the timer keeps firing.
                     if (!string.IsNullOrWhiteSpace(tokenCloud))
                     {
-                        var client = new System.Net.Http.HttpClient();
                         client.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", tokenCloud);
                         var response = await client.GetAsync(Repository.Core.Repositories.BaseRepository.UrlNuvem + "/tlb");
 
