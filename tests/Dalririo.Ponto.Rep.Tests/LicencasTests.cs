@@ -74,6 +74,7 @@ namespace Dalririo.Ponto.Rep.Tests
         {
             Assert.Equal("81.00", new LicencaWpeVM { Versao = "8.1" }.Versao);
             Assert.Equal("17.05.1", new LicencaWpeVM { Versao = "17.05.1" }.Versao);
+            Assert.Null(Newtonsoft.Json.JsonConvert.DeserializeObject<LicencaWpeVM>("{\"Versao\":null}").Versao);
         }
     }
 }

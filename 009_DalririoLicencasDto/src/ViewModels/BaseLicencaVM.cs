@@ -18,11 +18,11 @@ namespace Dalririo.Licencas.Dto.ViewModels
 
             set
             {
-                // A null value throws here. Dots are stripped only to count digits; any value of
-                // four or more digits is stored exactly as given, dots included.
-                var valor = value.Replace(".", string.Empty);
+                // A null value is stored as null. Dots are stripped only to count digits; any value
+                // of four or more digits is stored exactly as given, dots included.
+                var valor = value?.Replace(".", string.Empty);
 
-                if (valor.Length < 4)
+                if (valor?.Length < 4)
                 {
                     // Short values are right-padded to four digits and shown as two digit pairs,
                     // e.g. "8.1" -> "81" -> "8100" -> "81.00". A value that is not numeric throws
