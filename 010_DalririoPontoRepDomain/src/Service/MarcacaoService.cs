@@ -227,7 +227,7 @@ namespace Dalririo.Ponto.Rep.Domain.Service
 
                     // The configuration is persisted only when punches were saved.
                     await _configuracaoConexaoRepository.Salvar(configuracao);
-                    await _statusService.Salvar(configuracao, (int)TipoAcaoRep.ColetaMarcacao, (int)StatusAcaoRep.Finalizado, "Gravadas " + ((nsr - nsrRelogio)) + " marcações");
+                    await _statusService.Salvar(configuracao, (int)TipoAcaoRep.ColetaMarcacao, (int)StatusAcaoRep.Finalizado, "Gravadas " + ((configuracao.Nsr - nsrRelogio)) + " marcações");
                 }
 
                 return await _repository.IntegrarMarcacoes();
