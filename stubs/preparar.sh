@@ -12,5 +12,5 @@ mysql -e "CREATE DATABASE IF NOT EXISTS dalririo_rep;
   CREATE USER IF NOT EXISTS 'rep'@'127.0.0.1' IDENTIFIED BY 'rep';
   GRANT ALL ON dalririo_rep.* TO 'rep'@'localhost';
   GRANT ALL ON dalririo_rep.* TO 'rep'@'127.0.0.1';"
-mysql dalririo_rep < 005_DalririoPontoRepRepository/schema.sql
+mysql dalririo_rep < Dalririo.Ponto.Rep.Repository/schema.sql
 gcc -shared -fPIC -o stubs/apoinrep/libAPOINREP.so stubs/apoinrep/apoinrep.c
