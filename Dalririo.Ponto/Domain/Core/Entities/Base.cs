@@ -10,11 +10,10 @@ namespace Dalririo.Ponto.Domain.Core.Entities
         {
             // GetHashCode records each side's keys, which are then compared one by one, so two
             // objects whose key hashes collide are not taken as equal.
-            if (obj is T)
+            if (obj is T param)
             {
-                var param = (T)obj;
-                return ((object)this).GetHashCode() == param.GetHashCode()
-                    && (chaves ?? new object[0]).SequenceEqual(((object)param as Base<T>)?.chaves ?? new object[0]);
+                return GetHashCode() == param.GetHashCode()
+                    && (chaves ?? new object[0]).SequenceEqual((obj as Base<T>)?.chaves ?? new object[0]);
             }
             return false;
         }
@@ -31,8 +30,7 @@ namespace Dalririo.Ponto.Domain.Core.Entities
         protected int GetHashCode(params object[] chaves)
         {
             this.chaves = chaves;
-            int hash = 17;
-            return chaves.Aggregate(hash, (h, i) =>
+            return chaves.Aggregate(17, (h, i) =>
              h ^ i.GetHashCode()
             );
         }

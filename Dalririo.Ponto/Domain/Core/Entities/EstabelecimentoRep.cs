@@ -1,4 +1,3 @@
-using Dalririo.Ponto.Domain.Core.Entities;
 using System;
 
 namespace Dalririo.Ponto.Domain.Core.Entities

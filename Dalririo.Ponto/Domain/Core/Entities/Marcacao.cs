@@ -116,10 +116,8 @@ namespace Dalririo.Ponto.Domain.Core.Entities
         /// <summary>
         /// Same conversion as the property setter, for a non-null value.
         /// </summary>
-        public void SetDataHoraBatida(DateTime value)
+        public void SetDataHoraBatida(DateTime valor)
         {
-            var valor = value;
-
             DataBatida = valor.Day + (valor.Month * 100) + (valor.Year * 10000);
             HoraBatida = valor.Hour + ((Decimal)valor.Minute / 100);
         }
