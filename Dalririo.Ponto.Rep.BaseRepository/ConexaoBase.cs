@@ -23,7 +23,7 @@ namespace Dalririo.Ponto.Rep.BaseRepository
                 {
                     // Properties.Add throws if either key is already set.
                     c.Properties.Add("hbm2ddl.keywords", "none");
-                    c.Properties.Add("default_batch_fetch_size", 15.ToString());
+                    c.Properties.Add("default_batch_fetch_size", "15");
                 });
 
             // Schema update runs as a second ExposeConfiguration step, after the extra properties

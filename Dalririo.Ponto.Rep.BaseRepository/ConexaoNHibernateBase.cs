@@ -12,7 +12,7 @@ namespace Dalririo.Ponto.Rep.BaseRepository
 
         protected abstract string GetDatabaseType();
 
-        protected abstract ConexaoBase GetSessionFactory(string tipoBanco);
+        protected abstract ConexaoBase GetDatabaseConnection(string tipoBanco);
 
         protected abstract ConfiguracaoBanco GetDatabaseConfig();
 
@@ -50,7 +50,7 @@ namespace Dalririo.Ponto.Rep.BaseRepository
         {
             try
             {
-                var conexaoBase = GetSessionFactory(_tipoBanco);
+                var conexaoBase = GetDatabaseConnection(_tipoBanco);
 
 
                 return conexaoBase.SessionFactory(GetDatabaseConfig(), GetMappingConfig());

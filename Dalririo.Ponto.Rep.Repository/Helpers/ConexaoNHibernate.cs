@@ -31,7 +31,7 @@ namespace Dalririo.Ponto.Rep.Repository.Helpers
             return _conexao.Value.GetSession(testeConexao).OpenSession();
         }
         #endregion
-        protected override ConexaoBase GetSessionFactory(string tipoBanco)
+        protected override ConexaoBase GetDatabaseConnection(string tipoBanco)
         {
             // Matching ignores case; any other value, including an unknown name, falls to MySQL.
             switch (tipoBanco.ToLower())
