@@ -91,9 +91,9 @@ namespace Dalririo.Ponto.Rep.Connection.Rep
             {
                 // A failed request yields null here, and dereferencing its Session then lands in
                 // the catch below.
-                var sessaoId = RetornarRespostaConexao<LoginResposta>(ip, AcaoConexao.Login, porta, login);
+                var resposta = RetornarRespostaConexao<LoginResposta>(ip, AcaoConexao.Login, porta, login);
 
-                AddKey(listaUsuario, ip, porta, new InfoConexao(sessaoId.Session, login));
+                AddKey(listaUsuario, ip, porta, new InfoConexao(resposta.Session, login));
                 return true;
             }
             catch (Exception e)

@@ -236,7 +236,7 @@ namespace Dalririo.Ponto.Rep.Connection.Rep
         {
             try
             {
-                var ip = new IPEndPoint(IPAddress.Parse(Ip.Trim()), Porta > 0 ? Porta : 3000);
+                var endereco = new IPEndPoint(IPAddress.Parse(Ip.Trim()), Porta > 0 ? Porta : 3000);
 
                 LogEventos.GravarLog("Conectando ao relógio");
 
@@ -247,7 +247,7 @@ namespace Dalririo.Ponto.Rep.Connection.Rep
                 }
                 if (!IsSocketConnected(_cliente))
                 {
-                    _cliente.Connect(ip);
+                    _cliente.Connect(endereco);
                 }
                 if (!IsSocketConnected(_cliente))
                 {
@@ -285,8 +285,8 @@ namespace Dalririo.Ponto.Rep.Connection.Rep
             if (!Autenticacao)
                 return true;
 
-            (var s, var chave) = EnviarComando("RA+00", true, true);
-            if (!s)
+            (var sucesso, var chave) = EnviarComando("RA+00", true, true);
+            if (!sucesso)
             {
                 return false;
             }
@@ -310,13 +310,13 @@ namespace Dalririo.Ponto.Rep.Connection.Rep
                 return false;
             }
 
-            (s, chave) = EnviarComando($"EA+00+{usuarioCripPass}", true, true);
-            if (!s)
+            (sucesso, chave) = EnviarComando($"EA+00+{usuarioCripPass}", true, true);
+            if (!sucesso)
             {
                 LogEventos.GravarLog(chave);
             }
 
-            return s;
+            return sucesso;
         }
 
         /// <summary>
@@ -415,10 +415,10 @@ namespace Dalririo.Ponto.Rep.Connection.Rep
 
             while (_cliente.Available > 0 || incompleto() && _cliente.Poll(30000000, SelectMode.SelectRead) && _cliente.Available > 0)
             {
-                var x = _cliente.Receive(_buffer);
+                var recebidos = _cliente.Receive(_buffer);
 
-                // On a full read the whole buffer is added; otherwise only the x bytes received.
-                listaBytes.AddRange(x >= _buffer.Length ? _buffer : _buffer.Take(x));
+                // On a full read the whole buffer is added; otherwise only the bytes received.
+                listaBytes.AddRange(recebidos >= _buffer.Length ? _buffer : _buffer.Take(recebidos));
             }
 
             if (listaBytes.Count == 0)
@@ -438,9 +438,7 @@ namespace Dalririo.Ponto.Rep.Connection.Rep
         /// </summary>
         public string RetornarRespostaDecriptado(byte[] iv)
         {
-            var mensagem = RetornarResposta();
-
-            var dados = mensagem;
+            var dados = RetornarResposta();
             var tamanhoDados = dados.Length;
 
             //iv

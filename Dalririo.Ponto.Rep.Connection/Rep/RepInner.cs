@@ -311,8 +311,8 @@ namespace Dalririo.Ponto.Rep.Connection.Rep
 
             foreach (var funcionarioDsk in funcionariosExcluir)
             {
-                var funcionarios2 = funcionariosRep.Where(x => x.Pis == funcionarioDsk.Pis);
-                foreach (var funcionario in funcionarios2)
+                var cadastrosRelogio = funcionariosRep.Where(x => x.Pis == funcionarioDsk.Pis);
+                foreach (var funcionario in cadastrosRelogio)
                 {
                     LogEventos.GravarLog($"Funcionário exclusão: {funcionarioDsk.Pis} - {funcionarioDsk.Nome}");
                     listFiltrada.Add(funcionarioDsk);
@@ -817,7 +817,7 @@ namespace Dalririo.Ponto.Rep.Connection.Rep
         /// </summary>
         private bool InnerSdkIntegrarFuncionario(List<Funcionario> funcionarios, List<FuncionarioRep> funcionariosRep)
         {
-            var funcionariosRetorno = 0;
+            var funcionariosComErro = 0;
             var resultado = 0;
             LogEventos.GravarLog("Inicializando lista de envio");
             Sdk.LimpaListaEmpregados();
@@ -829,7 +829,7 @@ namespace Dalririo.Ponto.Rep.Connection.Rep
                 if (resultado != 0)
                 {
                     LogEventos.GravarLog("Erro ao enviar: ", funcionario.Matricula, " - ", funcionario.Nome, " - ", funcionario.Pis, " - ", ((InnerRepSdk.InclusaoEmpregado)resultado).ToString());
-                    funcionariosRetorno++;
+                    funcionariosComErro++;
                     funcionario.StatusEnvio = StatusEnvioRep.ERRO;
                 }
                 else
@@ -838,7 +838,7 @@ namespace Dalririo.Ponto.Rep.Connection.Rep
 
             // A single failed inclusion clears the whole staged list, so nothing partial remains.
             // Per-item statuses stay as recorded.
-            if (funcionariosRetorno > 0)
+            if (funcionariosComErro > 0)
             {
                 Sdk.LimpaListaEmpregados();
                 return false;

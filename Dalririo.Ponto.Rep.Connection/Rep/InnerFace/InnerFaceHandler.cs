@@ -117,8 +117,8 @@ namespace Dalririo.Ponto.Rep.Connection.Rep.InnerFace
                 if (!Ready)
                 {
                     // Envia a resposta de conexão para o equipamento
-                    var repostaRest = JObject.FromObject(new RespostaConexao()).ToString(Formatting.None);
-                    Send(repostaRest);
+                    var respostaConexao = JObject.FromObject(new RespostaConexao()).ToString(Formatting.None);
+                    Send(respostaConexao);
 
                     var setdevinfo = JObject.FromObject(new SetDevInfo()).ToString(Formatting.None);
                     Send(setdevinfo);

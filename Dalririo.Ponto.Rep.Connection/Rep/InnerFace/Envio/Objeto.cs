@@ -97,14 +97,14 @@ namespace Dalririo.Ponto.Rep.Connection.Rep.InnerFace.Envio
         /// </summary>
         private string[] AdicionarCampo(Expression<Func<Parametro, object>> campo)
         {
-            var attributes = (campo.Body is UnaryExpression conversao ? conversao.Operand : campo.Body) as MemberExpression;
+            var membro = (campo.Body is UnaryExpression conversao ? conversao.Operand : campo.Body) as MemberExpression;
             IEnumerable<CustomAttributeData> customAttributes =
-                (attributes.Member as System.Reflection.PropertyInfo).CustomAttributes;
+                (membro.Member as System.Reflection.PropertyInfo).CustomAttributes;
             foreach (CustomAttributeData attribute in customAttributes)
             {
-                foreach (System.Reflection.CustomAttributeTypedArgument builder in attribute.ConstructorArguments)
+                foreach (System.Reflection.CustomAttributeTypedArgument argumento in attribute.ConstructorArguments)
                 {
-                    return new[] { builder.Value.ToString() };
+                    return new[] { argumento.Value.ToString() };
                 }
 
                 // Only the first attribute is looked at, even if it has no constructor arguments.
@@ -169,16 +169,16 @@ namespace Dalririo.Ponto.Rep.Connection.Rep.InnerFace.Envio
             /// </summary>
             public FiltroObjeto Add(params FiltroParametros[] filtros)
             {
-                foreach (var par in filtros)
+                foreach (var filtro in filtros)
                 {
-                    foreach (var parametro in par.Parametros)
+                    foreach (var parametro in filtro.Parametros)
                     {
                         foreach (System.Reflection.PropertyInfo propriedade in parametro.GetType().GetProperties())
                         {
                             IEnumerable<CustomAttributeData> customAttributes = propriedade.CustomAttributes;
                             foreach (CustomAttributeData attribute in customAttributes)
                             {
-                                foreach (System.Reflection.CustomAttributeTypedArgument builder in attribute.ConstructorArguments)
+                                foreach (System.Reflection.CustomAttributeTypedArgument argumento in attribute.ConstructorArguments)
                                 {
                                     object valorCampo = propriedade.GetValue(parametro);
                                     // Null properties are skipped, so only the fields that were
@@ -189,12 +189,12 @@ namespace Dalririo.Ponto.Rep.Connection.Rep.InnerFace.Envio
                                     if (FiltroBase == null)
                                         FiltroBase = new Dictionary<string, Dictionary<string, object>>();
 
-                                    string campo = builder.Value.ToString();
+                                    string campo = argumento.Value.ToString();
                                     if (FiltroBase.ContainsKey(campo) == false)
                                         FiltroBase.Add(campo, new Dictionary<string, object>());
 
                                     FiltroBase[campo]
-                                        .Add(par.Comparador.ToDescription(), valorCampo);
+                                        .Add(filtro.Comparador.ToDescription(), valorCampo);
                                     break;
                                 }
 
