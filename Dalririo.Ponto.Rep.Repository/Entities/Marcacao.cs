@@ -59,11 +59,9 @@ namespace Dalririo.Ponto.Rep.Repository.Entities
             }
             set
             {
-                DateTime data = value;
-
                 // 15 March 2024 becomes 20240315; seconds are discarded.
-                this.DataBatida = data.Day + (data.Month * 100) + (data.Year * 10000);
-                this.HoraBatida = data.Hour + (data.Minute / 100M);
+                this.DataBatida = value.Day + (value.Month * 100) + (value.Year * 10000);
+                this.HoraBatida = value.Hour + (value.Minute / 100M);
             }
         }
         public virtual Decimal NumeroFabricacaoRelogio { get; set; }

@@ -8,7 +8,7 @@ namespace Dalririo.Ponto.Rep.Repository.Mappings
         /// Table name is given as a literal here, unlike the maps that use the entity's NomeTabela
         /// constant.
         /// </summary>
-        public EmpresaRelogioMap() : base("APOREE")
+        public EmpresaRelogioMap() : base(EmpresaRelogio.NomeTabela)
         {
             Id(x => x.Id, "ARE_ID");
             Map(x => x.Empresa, "ARE_COD_EMP");

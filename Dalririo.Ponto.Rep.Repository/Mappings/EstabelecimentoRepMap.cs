@@ -4,7 +4,7 @@ namespace Dalririo.Ponto.Rep.Repository.Mappings
 {
     public class EstabelecimentoRepMap : BaseMap<EstabelecimentoRep>
     {
-        public EstabelecimentoRepMap() : base("APO106")
+        public EstabelecimentoRepMap() : base(EstabelecimentoRep.NomeTabela)
         {
             // Keyed by company and clock together, so each pair keeps its own NSR.
             CompositeId().KeyProperty(x => x.EmpresaId, "ERE_COD_EMP")

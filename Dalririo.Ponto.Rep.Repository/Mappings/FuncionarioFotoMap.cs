@@ -4,7 +4,7 @@ namespace Dalririo.Ponto.Rep.Repository.Mappings
 {
     public class FuncionarioFotoMap : BaseMap<FuncionarioFoto>
     {
-        public FuncionarioFotoMap() : base("FOL261")
+        public FuncionarioFotoMap() : base(FuncionarioFoto.NomeTabela)
         {
             // Three-part key matching the employee key in FuncionarioMap, giving at most one photo
             // path per employee.

@@ -4,7 +4,7 @@ namespace Dalririo.Ponto.Rep.Repository.Mappings
 {
     public class FuncionarioMap : BaseMap<Funcionario>
     {
-        public FuncionarioMap() : base("FOL201")
+        public FuncionarioMap() : base(Funcionario.NomeTabela)
         {
             // Employees are identified by company, establishment and registration number together;
             // none alone is unique.

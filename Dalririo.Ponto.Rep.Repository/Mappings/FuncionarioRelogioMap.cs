@@ -4,7 +4,7 @@ namespace Dalririo.Ponto.Rep.Repository.Mappings
 {
     public class FuncionarioRelogioMap : BaseMap<FuncionarioRelogio>
     {
-        public FuncionarioRelogioMap() : base("APOREP")
+        public FuncionarioRelogioMap() : base(FuncionarioRelogio.NomeTabela)
         {
             // Keyed by its own ID, so the same employee can appear in several rows.
             Id(x => x.Id, "ARF_ID");

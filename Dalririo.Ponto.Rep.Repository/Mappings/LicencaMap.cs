@@ -4,7 +4,7 @@ namespace Dalririo.Ponto.Rep.Repository.Mappings
 {
     public class LicencaMap : BaseMap<Licenca>
     {
-        public LicencaMap() : base("APO902")
+        public LicencaMap() : base(Licenca.NomeTabela)
         {
             // The serial number is the key.
             Id(a => a.NumeroSerie, "PER_NUM_SER");

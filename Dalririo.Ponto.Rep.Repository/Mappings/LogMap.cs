@@ -4,7 +4,7 @@ namespace Dalririo.Ponto.Rep.Repository.Mappings
 {
     public class LogMap : BaseMap<Log>
     {
-        public LogMap() : base("APO905")
+        public LogMap() : base(Log.NomeTabela)
         {
             // Each log row refers to a clock by code, not through an entity relation.
             Id(a => a.Id, "LOG_COD_LOG");

@@ -4,7 +4,7 @@ namespace Dalririo.Ponto.Rep.Repository.Mappings
 {
     public class MarcacaoMap : BaseMap<Marcacao>
     {
-        public MarcacaoMap() : base("APO216")
+        public MarcacaoMap() : base(Marcacao.NomeTabela)
         {
             // Seven-part key: a punch is unique only with its date, time, clock function and
             // movement sequence together.

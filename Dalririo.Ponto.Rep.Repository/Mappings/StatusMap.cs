@@ -4,7 +4,7 @@ namespace Dalririo.Ponto.Rep.Repository.Mappings
 {
     public class StatusMap : BaseMap<Status>
     {
-        public StatusMap() : base("APO906")
+        public StatusMap() : base(Status.NomeTabela)
         {
             // Keyed by clock and status type, so each clock keeps one row per type.
             CompositeId()

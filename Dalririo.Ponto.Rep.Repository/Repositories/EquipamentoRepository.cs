@@ -72,7 +72,7 @@ namespace Dalririo.Ponto.Rep.Repository.Repositories
             using (var session = ConexaoNHibernate.OpenSession(false))
             {
                 var equipamento = session.QueryOver<Entities.Equipamento>()
-                                         .Where(e => e.NumeroSerie == numeroFabricacao.ToString())
+                                         .Where(e => e.NumeroSerie == numeroFabricacao)
                                          .SingleOrDefault();
                 if (equipamento == null)
                     return null;
@@ -98,11 +98,11 @@ namespace Dalririo.Ponto.Rep.Repository.Repositories
             using (var session = ConexaoNHibernate.OpenSession(false))
             {
                 var retorno = new List<Domain.Entities.Equipamento>();
-                // Selects devices whose TipoLayout is 73 with TipoRep 67, plus any whose Modelo
+                // Selects devices whose TipoLayout is Integracao ('I') with TipoRep 'C', plus any whose Modelo
                 // equals the name of the iDAccess or iDFace enum member; Modelo must hold exactly
                 // that enum name text to match.
                 var modelos = session.QueryOver<Entities.Equipamento>()
-                                     .Where(e => (e.TipoLayout == 73 && e.TipoRep == 67) ||
+                                     .Where(e => (e.TipoLayout == (char)Enum.TipoLayout.Integracao && e.TipoRep == 'C') ||
                                                  e.Modelo == ControlId.iDAccess.ToString() ||
                                                  e.Modelo == Topdata.iDFace.ToString())
                                     .List();

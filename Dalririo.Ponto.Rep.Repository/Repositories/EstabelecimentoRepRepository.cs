@@ -29,7 +29,7 @@ namespace Dalririo.Ponto.Rep.Repository.Repositories
                 var proximoNsr = nsr.HasValue ? nsr.Value + 1 : 1;
                 var temValor = nsr.HasValue;
 
-                return Task.FromResult((proximoNsr, temValor)); ;
+                return Task.FromResult((proximoNsr, temValor));
             }
         }
 
@@ -43,7 +43,7 @@ namespace Dalririo.Ponto.Rep.Repository.Repositories
             {
                 using (var tx = session.BeginTransaction())
                 {
-                    var existenteNo = session.QueryOver<EstabelecimentoRep>()
+                    var existente = session.QueryOver<EstabelecimentoRep>()
                                                     .Where(e => e.EmpresaId == estabelecimentoRep.EmpresaId &&
                                                                 e.CodigoRep == estabelecimentoRep.CodigoRep)
                                                     .SingleOrDefault();
@@ -51,7 +51,7 @@ namespace Dalririo.Ponto.Rep.Repository.Repositories
                     // Evicting the loaded copy stops NHibernate from raising
                     // NonUniqueObjectException when Update attaches the passed-in instance with
                     // the same identifier.
-                    if (existenteNo != null) session.Evict(existenteNo);
+                    if (existente != null) session.Evict(existente);
 
                     if (temValor)
                         session.Update(estabelecimentoRep);

@@ -43,11 +43,11 @@ namespace Dalririo.Ponto.Rep.Repository.Repositories
                             // attached to this one. SaveOrUpdate then attaches it here. If one
                             // employee fails, the error is logged and the loop continues with the
                             // next, so one bad row does not stop the others being recorded.
-                            var funcionariorel = await RetornarFuncionarioRelogio(funcionario, coletorId);
-                            if (funcionariorel != null)
+                            var funcionarioRelogio = await RetornarFuncionarioRelogio(funcionario, coletorId);
+                            if (funcionarioRelogio != null)
                             {
-                                funcionariorel.DataEnviado = funcionario.DataEnviado;
-                                session.SaveOrUpdate(funcionariorel);
+                                funcionarioRelogio.DataEnviado = funcionario.DataEnviado;
+                                session.SaveOrUpdate(funcionarioRelogio);
                             }
                         }
                         catch (Exception ex)
@@ -178,7 +178,7 @@ namespace Dalririo.Ponto.Rep.Repository.Repositories
                 // inside Coletores. The EXISTS subquery keeps only employees whose leaving date is
                 // 0 (still employed) or today's date or later as yyyyMMdd digits. So someone
                 // leaving today is still sent.
-                var listFuncionariosSub0
+                var consultaFuncionarios
                     = session.QueryOver<FuncionarioRelogio>(() => funcionarioRelogio)
                         .WhereRestrictionOn(f => f.Coletores).IsInsensitiveLike(equipamento.Codigo.ToString(), MatchMode.Anywhere).WithSubquery
                 .WhereExists(QueryOver.Of<Funcionario>().Where(f => f.Empresa == funcionarioRelogio.Empresa && f.Estabelecimento == funcionarioRelogio.Estabelecimento && f.Matricula == funcionarioRelogio.Matricula).
@@ -203,15 +203,15 @@ namespace Dalririo.Ponto.Rep.Repository.Repositories
                 // rows never sent (_dataEnviado == 0) are kept.
                 if (fabricante == FabricanteRelogio.TopData.ToString().ToLower() && equipamento.Modelo.ToLower().Contains("bio"))
                 {
-                    listFuncionariosSub0 = listFuncionariosSub0
+                    consultaFuncionarios = consultaFuncionarios
                         .Where(f => f._dataEnviado >= 0);
                 }
                 else
                 {
-                    listFuncionariosSub0 = listFuncionariosSub0
+                    consultaFuncionarios = consultaFuncionarios
                         .Where(f => f._dataEnviado == 0);
                 }
-                listFuncionarios = listFuncionariosSub0.TransformUsing(Transformers.AliasToBean<FuncionarioSetter>()).List<FuncionarioSetter>();
+                listFuncionarios = consultaFuncionarios.TransformUsing(Transformers.AliasToBean<FuncionarioSetter>()).List<FuncionarioSetter>();
 
                 var criterio = session.QueryOver<Funcionario>();
 
@@ -219,34 +219,34 @@ namespace Dalririo.Ponto.Rep.Repository.Repositories
                 // (branch for filial 1 OR branch for filial 2 ...)), and each filial branch is
                 // (Estabelecimento = f AND Matricula IN list). With 2 companies of 3 filiais each,
                 // that gives 2 outer branches and 6 inner ones.
-                var d = Restrictions.Disjunction();
+                var empresas = Restrictions.Disjunction();
 
                 foreach (var empresa in listFuncionarios.GroupBy(f => f.Empresa))
                 {
                     //Para cada empresa encontrada será montado dentro da principal um OU e dentro dele as matrículas de cada filial
                     var ou = Restrictions.Disjunction();
-                    foreach (var f2 in empresa.GroupBy(f => f.Filial))
+                    foreach (var filial in empresa.GroupBy(f => f.Filial))
                     {
-                        ou.Add(Restrictions.And(Restrictions.Eq(Projections.Property<Funcionario>(f => f.Estabelecimento), (decimal)f2.Key),
-                            Restrictions.On<Funcionario>(f => f.Matricula).IsIn(f2.Select(f => f._matricula).ToArray())));
+                        ou.Add(Restrictions.And(Restrictions.Eq(Projections.Property<Funcionario>(f => f.Estabelecimento), (decimal)filial.Key),
+                            Restrictions.On<Funcionario>(f => f.Matricula).IsIn(filial.Select(f => f._matricula).ToArray())));
                     }
-                    d.Add(Restrictions.And(Restrictions.Eq(Projections.Property<Funcionario>(f => f.Empresa), (decimal)empresa.Key), ou));
+                    empresas.Add(Restrictions.And(Restrictions.Eq(Projections.Property<Funcionario>(f => f.Empresa), (decimal)empresa.Key), ou));
                 }
 
-                var listFuncionariosComPispis = criterio.Where(d).List();
+                var funcionariosCadastro = criterio.Where(empresas).List();
 
                 // The dates are copied onto the first setter with the same company, filial and
                 // registration. The break means any later duplicate with the same key keeps no
                 // dates.
-                foreach (var f in listFuncionariosComPispis)
+                foreach (var f in funcionariosCadastro)
                 {
-                    foreach (var f2 in listFuncionarios)
+                    foreach (var funcionarioEnvio in listFuncionarios)
                     {
-                        if (f.Empresa == (decimal)f2.Empresa && f.Estabelecimento == (decimal)f2.Filial && f.Matricula == (decimal)f2.Matricula)
+                        if (f.Empresa == funcionarioEnvio.Empresa && f.Estabelecimento == funcionarioEnvio.Filial && f.Matricula == funcionarioEnvio.Matricula)
                         {
-                            f2._dataNascimento = f.DataNascimento;
-                            f2._dataAdmissao = f.DataAdmissao;
-                            f2._dataDemissao = f.DataDemissao;
+                            funcionarioEnvio._dataNascimento = f.DataNascimento;
+                            funcionarioEnvio._dataAdmissao = f.DataAdmissao;
+                            funcionarioEnvio._dataDemissao = f.DataDemissao;
                             break;
                         }
                     }

@@ -13,14 +13,14 @@ namespace Dalririo.Ponto.Rep.Repository.Repositories
         {
             using (var session = ConexaoNHibernate.OpenSession(false))
             {
-                var obj = new Log { CodigoRelogio = codigoRelogio, Data = DateTime.Now, Conteudo = conteudo };
+                var log = new Log { CodigoRelogio = codigoRelogio, Data = DateTime.Now, Conteudo = conteudo };
 
                 // If the save throws, disposing the transaction without Commit rolls it back, and
                 // no log row is written.
                 using (var tx = session.BeginTransaction())
                 {
                     // The object is new, so SaveOrUpdate inserts it.
-                    session.SaveOrUpdate(obj);
+                    session.SaveOrUpdate(log);
 
                     tx.Commit();
                 }

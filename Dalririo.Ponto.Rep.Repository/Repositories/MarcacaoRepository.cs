@@ -98,7 +98,7 @@ namespace Dalririo.Ponto.Rep.Repository.Repositories
                         }
                     }
 
-                    Entities.Marcacao _marcacao = new Entities.Marcacao()
+                    var marcacaoEntidade = new Entities.Marcacao()
                     {
                         Empresa = marcacao.Empresa,
                         Estabelecimento = marcacao.Filial,
@@ -110,21 +110,19 @@ namespace Dalririo.Ponto.Rep.Repository.Repositories
                         OrigemBatida = marcacao.OrigemBatida
                     };
 
-                    await _logService.Salvar($"Marcação >>> Origem: {_marcacao.OrigemBatida} NSR: {marcacao.Nsr} Data e Hora: {marcacao.DataHoraBatida.Value} Status Coleta: {_marcacao.StatusColeta} Alocada: {_marcacao.BatidaAlocada}", configuracao, true);
+                    await _logService.Salvar($"Marcação >>> Origem: {marcacaoEntidade.OrigemBatida} NSR: {marcacao.Nsr} Data e Hora: {marcacao.DataHoraBatida.Value} Status Coleta: {marcacaoEntidade.StatusColeta} Alocada: {marcacaoEntidade.BatidaAlocada}", configuracao, true);
 
                     // Atualiza auditoria
-                    _marcacao.DataRegistro = (decimal)(DateTime.Today.Day + (DateTime.Today.Month * 100) + (DateTime.Today.Year * 10_000));
+                    marcacaoEntidade.DataRegistro = DateTime.Today.Day + (DateTime.Today.Month * 100) + (DateTime.Today.Year * 10_000);
                     // Encodes the current time as hours plus minutes over 100, so 14:05 becomes
                     // 14.05 rather than a fraction of an hour.
-                    _marcacao.HoraRegistro = DateTime.Now.Hour + ((decimal)DateTime.Now.Minute / 100);
+                    marcacaoEntidade.HoraRegistro = DateTime.Now.Hour + ((decimal)DateTime.Now.Minute / 100);
 
-                    using (var newSession = nSession.BeginTransaction())
+                    using (var transacao = nSession.BeginTransaction())
                     {
-                        nSession.SaveOrUpdate(_marcacao);
-                        newSession.Commit();
+                        nSession.SaveOrUpdate(marcacaoEntidade);
+                        transacao.Commit();
                     }
-
-                    _marcacao = null;
                 }
             }
             catch (Exception ex)

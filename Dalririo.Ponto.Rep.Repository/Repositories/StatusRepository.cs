@@ -19,11 +19,11 @@ namespace Dalririo.Ponto.Rep.Repository.Repositories
             {
                 // Status resolves to the Repository.Entities type, not the Domain.Entities type
                 // used by the base class. The time is local server time.
-                var obj = new Status { CodigoRelogio = codigoRelogio, Tipo = tipo, StatusOperacao = status, Data = DateTime.Now, Observacao = observacao };
+                var registro = new Status { CodigoRelogio = codigoRelogio, Tipo = tipo, StatusOperacao = status, Data = DateTime.Now, Observacao = observacao };
 
                 using (var tx = session.BeginTransaction())
                 {
-                    session.SaveOrUpdate(obj);
+                    session.SaveOrUpdate(registro);
 
                     tx.Commit();
                 }
