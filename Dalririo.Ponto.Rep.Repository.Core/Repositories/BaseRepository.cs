@@ -34,7 +34,7 @@ namespace Dalririo.Ponto.Rep.Repository.Core.Repositories
         {
             // The token is read again on each request, so a change to the configuration takes
             // effect on the next call.
-            string wpeToken = Config.Retornar(AppConfig.AppConfigName, "wpe_rep");
+            string wpeToken = Config.Retornar(AppConfig.WpeRep, "wpe_rep");
 
             string urlCompleta = $"{BaseUrl}/{requestUri}";
 
@@ -64,7 +64,7 @@ namespace Dalririo.Ponto.Rep.Repository.Core.Repositories
         /// </summary>
         protected async Task<T> GetAsync<T>(string requestUri)
         {
-            string wpeToken = Config.Retornar(AppConfig.AppConfigName, "wpe_rep");
+            string wpeToken = Config.Retornar(AppConfig.WpeRep, "wpe_rep");
 
             string urlCompleta = $"{BaseUrl}/{requestUri}";
 
@@ -92,8 +92,7 @@ namespace Dalririo.Ponto.Rep.Repository.Core.Repositories
         public IEnumerable<Domain.Entities.ConfiguracaoConexao> RetornarConfiguracoes()
         {
             // Blocks on the async call; HTTP errors arrive wrapped in AggregateException.
-            IList<Domain.Entities.ConfiguracaoConexao> retorno = RetornarTodos().Result;
-            return retorno;
+            return RetornarTodos().Result;
         }
 
         public async Task<IList<Domain.Entities.ConfiguracaoConexao>> RetornarTodos()
@@ -123,8 +122,7 @@ namespace Dalririo.Ponto.Rep.Repository.Core.Repositories
         {
             var entidades = await GetAsync<List<Domain.Entities.Empresa>>("api/Empresa");
             // A company with a null Coletores list makes Contains throw a NullReferenceException.
-            var entidade = entidades.FirstOrDefault(e => e.Coletores.Contains(coletor));
-            return entidade;
+            return entidades.FirstOrDefault(e => e.Coletores.Contains(coletor));
         }
 
         public async Task<Domain.Entities.Empresa> Salvar(Domain.Entities.Empresa entidade)
@@ -204,7 +202,7 @@ namespace Dalririo.Ponto.Rep.Repository.Core.Repositories
         public async Task Salvar(int codigoRelogio, string conteudo)
         {
             var entidade = new Domain.Entities.Log(codigoRelogio, conteudo);
-            string requestUri = $"api/Log";
+            string requestUri = "api/Log";
             await PostAsync(requestUri, entidade);
         }
     }
@@ -351,7 +349,7 @@ namespace Dalririo.Ponto.Rep.Repository.Core.Repositories
         public async Task Salvar(int codigoRelogio, int tipo, int status, string observacao)
         {
             var entidade = new Domain.Entities.Status(codigoRelogio, tipo, status, observacao);
-            string requestUri = $"api/Status";
+            string requestUri = "api/Status";
             await PostAsync(requestUri, entidade);
         }
     }
