@@ -162,24 +162,17 @@ namespace Dalririo.Ponto.Rep.Service
             LogEventos.GravarLog(string.IsNullOrWhiteSpace(tokenCloud) ? "TokenCloud não configurado" : "TokenCloud configurado");
             if (!string.IsNullOrWhiteSpace(tokenCloud))
             {
-                try
-                {
-                    var httpClient = new HttpClient();
-                    // The same bearer token that the reconnection attempts send.
-                    httpClient.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", tokenCloud);
+                var httpClient = new HttpClient();
+                // The same bearer token that the reconnection attempts send.
+                httpClient.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", tokenCloud);
 
-                    var response = httpClient.GetAsync(Repository.Core.Repositories.BaseRepository.UrlNuvem + "/tlb").Result;
+                var response = httpClient.GetAsync(Repository.Core.Repositories.BaseRepository.UrlNuvem + "/tlb").Result;
 
-                    if (response.IsSuccessStatusCode)
-                    {
-                        // In cloud mode the license, photo and establishment repositories are
-                        // null, so the services built from this tuple receive null for them.
-                        return (new Repository.Core.Repositories.ConfiguracaoConexaoRepository(httpClient), new Repository.Core.Repositories.EmpresaRepository(httpClient), new Repository.Core.Repositories.FuncionarioRepository(httpClient), new Repository.Core.Repositories.MarcacaoRepository(httpClient), new Repository.Core.Repositories.VersaoRepository(httpClient), null, null, (new Repository.Core.Repositories.LogRepository(httpClient), new Repository.Core.Repositories.StatusRepository(httpClient), null, new Repository.Core.Repositories.EquipamentoRepository(httpClient)));
-                    }
-                }
-                catch
+                if (response.IsSuccessStatusCode)
                 {
-                    throw;
+                    // In cloud mode the license, photo and establishment repositories are
+                    // null, so the services built from this tuple receive null for them.
+                    return (new Repository.Core.Repositories.ConfiguracaoConexaoRepository(httpClient), new Repository.Core.Repositories.EmpresaRepository(httpClient), new Repository.Core.Repositories.FuncionarioRepository(httpClient), new Repository.Core.Repositories.MarcacaoRepository(httpClient), new Repository.Core.Repositories.VersaoRepository(httpClient), null, null, (new Repository.Core.Repositories.LogRepository(httpClient), new Repository.Core.Repositories.StatusRepository(httpClient), null, new Repository.Core.Repositories.EquipamentoRepository(httpClient)));
                 }
             }
 
@@ -270,7 +263,7 @@ namespace Dalririo.Ponto.Rep.Service
             await _logService.Salvar("Relógio conectado: " + conectado, configuracao, true);
 
             // A status is saved on every attempt, successful or not.
-            await _statusService.Salvar(configuracao, 0, conectado ? 2 : 3, !conectado ? "Sem conexão com o relógio" : "");
+            await _statusService.Salvar(configuracao, (int)TipoAcaoRep.Conexao, (int)(conectado ? StatusAcaoRep.Finalizado : StatusAcaoRep.Erro), !conectado ? "Sem conexão com o relógio" : "");
 
             return conectado;
         }
@@ -469,8 +462,7 @@ namespace Dalririo.Ponto.Rep.Service
 
         private async Task<bool> FinalizarConexao(IConexaoRep conexao, ConfiguracaoConexao configuracao)
         {
-            var finalizado = await _configuracaoConexaoService.FinalizarConexao(conexao, configuracao);
-            return finalizado;
+            return await _configuracaoConexaoService.FinalizarConexao(conexao, configuracao);
         }
 
         #endregion
