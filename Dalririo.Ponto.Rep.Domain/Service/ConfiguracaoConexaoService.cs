@@ -83,8 +83,7 @@ public class ConfiguracaoConexaoService(
         //// Libera conexão atual e desconecta dispositivo
         await _repositorio.Salvar(configuracao);
         await _logService.Salvar("Finalizar conexão", configuracao);
-        // Status type 5 with status 2 marks the end of the connection.
-        await _statusService.Salvar(configuracao, tipo: 5, status: 2);
+        await _statusService.Salvar(configuracao, tipo: (int)TipoAcaoRep.FinalizaConexao, status: (int)StatusAcaoRep.Finalizado);
         return conexao.FinalizarConexao();
     }
 
@@ -118,10 +117,10 @@ public class ConfiguracaoConexaoService(
         await _logService.Salvar("Enviar horário: " + configuracao.Envios.EnviaDataHora, configuracao);
         if (configuracao.Envios.EnviaDataHora)
         {
-            // The status row below is always written with status 2, whatever result the clock
+            // The status row below is always written as Finalizado, whatever result the clock
             // returned.
             configuracao.Status.StatusEnvioHorario = conexao.AtualizarRelogio(configuracao);
-            await _statusService.Salvar(configuracao, tipo: 1, status: 2);
+            await _statusService.Salvar(configuracao, tipo: (int)TipoAcaoRep.EnvioDataHora, status: (int)StatusAcaoRep.Finalizado);
             await _repositorio.Salvar(configuracao);
         }
     }

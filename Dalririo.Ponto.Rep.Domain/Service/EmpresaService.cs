@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 using Dalririo.Ponto.Rep.Domain.Entities;
+using Dalririo.Ponto.Rep.Domain.Enum;
 using Dalririo.Ponto.Rep.Domain.Interface;
 using Dalririo.Ponto.Rep.Domain.Interface.IRepository;
 
@@ -69,7 +70,7 @@ public class EmpresaService(
             empresa.Local = configuracao.Relogio.Local;
             empresa.StatusEnvio = conexao.EnviarEmpresa(empresa);
 
-            await _statusService.Salvar(configuracao, tipo: 2, status: 2);
+            await _statusService.Salvar(configuracao, tipo: (int)TipoAcaoRep.EnvioEmpresa, status: (int)StatusAcaoRep.Finalizado);
 
             await SalvarStatusEmpresa(configuracao, empresa);
         }

@@ -12,13 +12,13 @@ namespace Dalririo.Ponto.Rep.Domain.Service;
 
 public class FuncionarioService(
         IFuncionarioRepository repository,
-        IFuncionarioFotoRepository funcionarioFotorepository,
+        IFuncionarioFotoRepository funcionarioFotoRepository,
         ILogRepository logRepository,
         IConfiguracaoConexaoRepository configuracaoConexaoRepository,
         IStatusRepository statusRepository)
     : BaseService<Funcionario>(repository)
 {
-    private readonly IFuncionarioFotoRepository _funcionarioFotorepository = funcionarioFotorepository;
+    private readonly IFuncionarioFotoRepository _funcionarioFotoRepository = funcionarioFotoRepository;
     private readonly LogService _logService = new(logRepository, configuracaoConexaoRepository);
     private readonly StatusService _statusService = new(statusRepository, configuracaoConexaoRepository);
     private IFuncionarioRepository _repository = repository;
@@ -58,18 +58,18 @@ public class FuncionarioService(
             if (
                 !configuracao.Envios.ExcluiFuncionario ||
                     ( configuracao.Relogio.FabricanteRelogio.ToString().ToLower().Contains("topdata") 
-                    && configuracao.Relogio.Modelo.ToString().ToLower().Contains("bio")
+                    && configuracao.Relogio.Modelo.ToLower().Contains("bio")
                     )
                 )
             {
                 funcionarios = funcionarios.Where(x => x.Tipo != 'E').ToList();
             }
 
-            if (_funcionarioFotorepository is not null)
+            if (_funcionarioFotoRepository is not null)
             {
                 foreach (var funcionario in funcionarios)
                 {
-                    var retorno = _funcionarioFotorepository.RetornarFotoFuncionario(funcionario.Empresa, funcionario.Filial, funcionario.Matricula);
+                    var retorno = _funcionarioFotoRepository.RetornarFotoFuncionario(funcionario.Empresa, funcionario.Filial, funcionario.Matricula);
                     // Photo paths containing "SEMFOTO" are treated as no photo; only the first
                     // photo record is used.
                     if (retorno.Count > 0 && !retorno[0].CaminhoFoto.ToUpper().Contains("SEMFOTO"))
@@ -82,7 +82,7 @@ public class FuncionarioService(
                         {
                             // Reads the whole file synchronously; a missing file throws and the
                             // whole send goes to the catch as Falha.
-                            funcionario.FotoImage64 = Convert.ToBase64String(File.ReadAllBytes(funcionario.LocalFoto)) ?? string.Empty;
+                            funcionario.FotoImage64 = Convert.ToBase64String(File.ReadAllBytes(funcionario.LocalFoto));
                         }
                     }
                 }
@@ -91,11 +91,11 @@ public class FuncionarioService(
             await _logService.Salvar(funcionarios.Where(x => x.Tipo == 'I').ToList().Count + " funcionários vinculados para envio", configuracao);
             await _logService.Salvar(funcionarios.Where(x => x.Tipo == 'E').ToList().Count + " funcionários vinculados para exclusão", configuracao);
 
-            foreach (var el in funcionarios)
+            foreach (var funcionario in funcionarios)
             {
                 await _logService.Salvar(
-                    "-> Nome: " + el.Nome + " CPF/PIS: " + el.Pis + " Tipo: " +
-                    (el.Tipo == 'I' ? "Inclusão" : "Exclusão"), configuracao);
+                    "-> Nome: " + funcionario.Nome + " CPF/PIS: " + funcionario.Pis + " Tipo: " +
+                    (funcionario.Tipo == 'I' ? "Inclusão" : "Exclusão"), configuracao);
             }
 
             await _logService.Salvar(
@@ -107,14 +107,13 @@ public class FuncionarioService(
             await _logService.Salvar(
                 "Final da integração de funcionários com o REP -> IP: " + configuracao.Conexao.Ip +
                 " Fabricante/Modelo: " + configuracao.Relogio.Fabricante + " - " + configuracao.Relogio.Modelo, configuracao);
-            // Status type 3, status 2 is success; the catch below uses status 3.
-            await _statusService.Salvar(configuracao, tipo: 3, status: 2, observacao: funcionarios.Count() + " funcionários pra envio/exclusão");
+            await _statusService.Salvar(configuracao, tipo: (int)TipoAcaoRep.EnvioFuncionario, status: (int)StatusAcaoRep.Finalizado, observacao: funcionarios.Count() + " funcionários pra envio/exclusão");
             return StatusEnvioRep.Enviado;
         }
         catch (Exception ex)
         {
             await _logService.Salvar($"{ex}Ocorreu um erro ao integrar os funcionários ao relógio {configuracao.Conexao.Ip}", configuracao);
-            await _statusService.Salvar(configuracao, tipo: 3, status: 3, observacao: "Ocorreu um erro ao integrar os funcionários");
+            await _statusService.Salvar(configuracao, tipo: (int)TipoAcaoRep.EnvioFuncionario, status: (int)StatusAcaoRep.Erro, observacao: "Ocorreu um erro ao integrar os funcionários");
             return StatusEnvioRep.Falha;
         }
 

@@ -145,33 +145,25 @@ namespace Dalririo.Ponto.Rep.Domain.Service
                 if (nsr == 1)
                 {
                     // Coleta inicial pega tudo.
-                    var (marcacoes1, nsrAtual1) = conexao.ColetarMarcacoes(DateTime.MinValue, configuracao);
-                    marcacoes = marcacoes1;
-                    nsrAtual = nsrAtual1;
+                    (marcacoes, nsrAtual) = conexao.ColetarMarcacoes(DateTime.MinValue, configuracao);
                 }
                 else
                 {
                     // Coleta incremental com 1 dia de sobreposição
                     try
                     {
-                        var marca = await _repository.BuscarPorNsrAsync(configuracao.Codigo, nsr);
+                        var marcacao = await _repository.BuscarPorNsrAsync(configuracao.Codigo, nsr);
                         // DataBatida holds the date as yyyyMMdd digits, for example 20240315, so
                         // its text parses directly.
-                        var str = marca.DataBatida.ToString();
-
-                        var data = DateTime.ParseExact(str, "yyyyMMdd", CultureInfo.InvariantCulture);
+                        var data = DateTime.ParseExact(marcacao.DataBatida.ToString(), "yyyyMMdd", CultureInfo.InvariantCulture);
                         // Starts one day before the stored punch date, so punches near that
                         // boundary can come back again.
-                        var (marcacoesInc, nsrAtualInc) = conexao.ColetarMarcacoes(data.AddDays(-1), configuracao);
-                        marcacoes = marcacoesInc;
-                        nsrAtual = nsrAtualInc;
+                        (marcacoes, nsrAtual) = conexao.ColetarMarcacoes(data.AddDays(-1), configuracao);
                     }
                     catch
                     {
                         // Fallback: coleta tudo se a busca falhar
-                        var (marcacoesFB, nsrAtualFB) = conexao.ColetarMarcacoes(DateTime.MinValue, configuracao);
-                        marcacoes = marcacoesFB;
-                        nsrAtual = nsrAtualFB;
+                        (marcacoes, nsrAtual) = conexao.ColetarMarcacoes(DateTime.MinValue, configuracao);
                     }
                 }
 
