@@ -1,13 +1,12 @@
 namespace Dalririo.Ponto.Rep.Infra
 {
     /// <summary>
-    /// Setting names. WpeRep and AppConfigName both name the cloud token, read by the service and by
-    /// the cloud repositories.
+    /// Setting names. WpeRep names the cloud token, read by the service and by the cloud
+    /// repositories.
     /// </summary>
     public static class AppConfig
     {
         public const string WpeRep = "wpe_rep";
-        public const string AppConfigName = WpeRep;
         public const string CloudUrl = "CloudUrl";
         public const string TempoServico = "TempoServico";
         public const string ExecutarListaIp = "ExecutarListaIp";
