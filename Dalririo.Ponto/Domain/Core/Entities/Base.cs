@@ -12,7 +12,7 @@ namespace Dalririo.Ponto.Domain.Core.Entities
             // objects whose key hashes collide are not taken as equal.
             if (obj is T param)
             {
-                return GetHashCode() == param.GetHashCode()
+                return ((object)this).GetHashCode() == param.GetHashCode()
                     && (chaves ?? new object[0]).SequenceEqual((obj as Base<T>)?.chaves ?? new object[0]);
             }
             return false;
