@@ -238,8 +238,7 @@ namespace Dalririo.Ponto.Rep.Connection.Rep.InnerFace
 
         public Erro UltimaMensagem(string ip, int porta = 80)
         {
-            var value = string.Empty;
-            return (GetKey(lastMessage, ip, porta, out value)
+            return (GetKey(lastMessage, ip, porta, out var value)
                 ? value.ToObject<Erro>()
                 : new Erro { Codigo = -1, Mensagem = "Nenhuma mensagem para esse ip e porta" });
         }
@@ -402,8 +401,7 @@ namespace Dalririo.Ponto.Rep.Connection.Rep.InnerFace
                 usuario.Foto
             ).ToJson();
 
-            RespostaEnvioFuncionario resposta = JsonConvert.DeserializeObject<RespostaEnvioFuncionario>(EnviarFuncionario(parametrosJson));
-            return resposta;
+            return JsonConvert.DeserializeObject<RespostaEnvioFuncionario>(EnviarFuncionario(parametrosJson));
         }
 
         public RespostaBase ExcluirFuncionario(long id)

@@ -19,9 +19,9 @@ namespace Dalririo.Ponto.Rep.Connection.Rep.InnerFace.Comandos
         /// <summary>
         /// A null date or DateTime.MinValue both count as "not set", and the key is left out.
         /// </summary>
-        public BuscarRegistrosCommand(bool stn, DateTime? dataInicio, DateTime? dataFim)
+        public BuscarRegistrosCommand(bool desdePrimeiroRegistro, DateTime? dataInicio, DateTime? dataFim)
         {            
-            DesdePrimeiroRegistro = stn;
+            DesdePrimeiroRegistro = desdePrimeiroRegistro;
             
             if ( dataInicio != null && dataInicio != System.DateTime.MinValue )
                 DataInicio = dataInicio.Value.ToString("yyyy-MM-dd");
