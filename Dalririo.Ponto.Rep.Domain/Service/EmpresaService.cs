@@ -51,9 +51,9 @@ public class EmpresaService(
                 return;
             }
 
-            // StatusEnvio 0 or an earlier send to this clock counts as already sent, and the send
+            // StatusEnvio Ativa or an earlier send to this clock counts as already sent, and the send
             // is skipped unless it is forced.
-            if (empresa.StatusEnvio == 0 || (_empresasEnviadas.TryGetValue(empresa.Id, out var empresasIds) &&
+            if (empresa.StatusEnvio == StatusEnvioRep.Ativa || (_empresasEnviadas.TryGetValue(empresa.Id, out var empresasIds) &&
                 empresasIds.Contains(configuracao.Codigo)))
             {
                 if (configuracao.Envios.ForcaEnviaEmpresa == false)
