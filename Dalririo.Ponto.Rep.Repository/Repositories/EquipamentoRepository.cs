@@ -98,9 +98,9 @@ namespace Dalririo.Ponto.Rep.Repository.Repositories
             using (var session = ConexaoNHibernate.OpenSession(false))
             {
                 var retorno = new List<Domain.Entities.Equipamento>();
-                // Selects devices whose TipoLayout is Integracao ('I') with TipoRep 'C', plus any whose Modelo
-                // equals the name of the iDAccess or iDFace enum member; Modelo must hold exactly
-                // that enum name text to match.
+                // Selects devices whose TipoLayout is Integracao ('I') with TipoRep 'C', plus any
+                // whose Modelo equals the name of the iDAccess or iDFace enum member; Modelo must
+                // hold exactly that enum name text to match.
                 var modelos = session.QueryOver<Entities.Equipamento>()
                                      .Where(e => (e.TipoLayout == (char)Enum.TipoLayout.Integracao && e.TipoRep == 'C') ||
                                                  e.Modelo == ControlId.iDAccess.ToString() ||
